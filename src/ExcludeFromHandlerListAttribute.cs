@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class ExcludeFromHandlerListAttribute : Attribute
+{
+
+}

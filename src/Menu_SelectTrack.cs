@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Menu_SelectTrack : MonoBehaviour
+{
+
+	
+	
+	
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class SpriteSetUpdateCallbackAttribute : Attribute
+{
+
+}
