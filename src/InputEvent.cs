@@ -1,0 +1,6 @@
+public enum InputEvent
+{
+	Down,
+	Hold,
+	Up
+}
