@@ -8,8 +8,15 @@ public static class Scenes
 
 	public static void Register()
 	{
+		Prefabs.Register();
 		Host.RegisterScene(Boot, SetupBoot);
 		Host.RegisterScene("MainMenu", SetupMainMenu);
+		// menus
+		
+		// levels
+		
+		// screens
+		
 	}
 
 	/// <summary>The boot scene: the Splash object with the placeholder logos of Resources/Splash.</summary>
@@ -23,4 +30,11 @@ public static class Scenes
 	{
 		new GameObject("MainMenu");
 	}
+
+	// ---- menus
+	
+	// ---- levels
+	
+	// ---- screens
+	
 }

@@ -68,6 +68,7 @@ namespace UnityEngine
 			_fixedAccumulator = 0;
 			Time.Reset(); Input.Reset(); GUI.Reset(); Application.Reset(); Screen.SetSize(960, 640); Physics.Reset();
 			Camera._current = null;
+			PlayerPrefs.path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "playerprefs-" + Guid.NewGuid().ToString("N") + ".txt");
 		}
 
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
