@@ -521,7 +521,9 @@ namespace UnityEngine
 				foreach (GameObject go in kept)
 					foreach (Component c in go._components.ToArray())
 						if (c is MonoBehaviour && !c._destroyed && go.activeInHierarchy) Invoke(c, "OnLevelWasLoaded", Application._loadedLevel, true);
-			Log("Loaded level " + name);
+			List<string> made = new List<string>();
+			foreach (GameObject go in _objects) if (!kept.Contains(go) && go.transform.parent == null) made.Add(go.name);
+			Log("Loaded level " + name + " (" + string.Join(", ", made) + ")");
 		}
 		internal static void Log(string s) { if (frameLog != null) frameLog(s); }
 

@@ -23,3 +23,20 @@ public class BootTests
 		Assert.Null(Object.FindObjectOfType(typeof(Splash)));
 	}
 }
+
+public class EventDispatcherTests
+{
+	[Fact]
+	public void EveryHandlerGetsTheEventAndMayRemoveHandlersWhileItIsSent()
+	{
+		string got = "";
+		EventDispatcher.EventHandler b = (e, p) => got += "b" + p;
+		EventDispatcher.EventHandler a = null;
+		a = (e, p) => { got += "a" + p; EventDispatcher.RemoveHandler("T", a); EventDispatcher.RemoveHandler("T", b); };
+		EventDispatcher.AddHandler("T", a);
+		EventDispatcher.AddHandler("T", b);
+		EventDispatcher.SendEvent("T", 1);
+		EventDispatcher.SendEvent("T");
+		Assert.Equal("a1b1", got);
+	}
+}
