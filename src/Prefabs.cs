@@ -23,6 +23,50 @@ public static class Prefabs
 	
 	// ---- sprites and text
 	
+	/// <summary>The menu font: Resources/Fonts/Menu.fnt (BMFont text) read onto its sheet Fonts/Menu.png. Each call builds a new one.</summary>
+	public static BitmapFont Font()
+	{
+		BitmapFont font = ScriptableObject.CreateInstance<BitmapFont>();
+		font.name = "Menu";
+		font.sheetPath = "Fonts/Menu";
+		TextAsset definition = Resources.Load(font.sheetPath, typeof(TextAsset)) as TextAsset;
+		font.BuildCharacters(definition.text, Resources.Load(font.sheetPath, typeof(Texture2D)) as Texture2D);
+		return font;
+	}
+	
+	/// <summary>
+	/// The menu sprites on the placeholder sheet Sprites/Menu.png (Sprites/Menu_Low.png for low-res players): "button"
+	/// (first: what a SpriteImage without animations shows), "button_down", "panel", the digits "0".."9" and "minus";
+	/// each guid is "menu." + id. Each call builds a new one.
+	/// </summary>
+	public static SpriteSet SpriteSet()
+	{
+		SpriteSet set = ScriptableObject.CreateInstance<SpriteSet>();
+		set.name = "Menu";
+		set.sheetPath = "Sprites/Menu";
+		set.lowResSheetPath = "Sprites/Menu_Low";
+		set.sheetWidth = set.sheetHeight = 128;
+		set.translucentShader = Shader.Find("Unlit/Transparent");
+		set.opaqueShader = Shader.Find("Unlit/Texture");
+		AddSprite(set, "button", 0, 96, 64, 32);
+		AddSprite(set, "button_down", 0, 64, 64, 32);
+		AddSprite(set, "panel", 64, 96, 32, 32);
+		for (int i = 0; i < 10; i++)
+			AddSprite(set, i.ToString(), i * 10, 0, 10, 16);
+		AddSprite(set, "minus", 100, 0, 10, 16);
+		return set;
+	}
+	
+	static void AddSprite(SpriteSet __set, string __id, int __x, int __y, int __width, int __height)
+	{
+		SpriteSet.Sprite sprite = new SpriteSet.Sprite();
+		sprite.id = __id;
+		sprite.guid = "menu." + __id;
+		sprite.source = new Rect(__x / (float)__set.sheetWidth, __y / (float)__set.sheetHeight, __width / (float)__set.sheetWidth, __height / (float)__set.sheetHeight);
+		sprite.sourcePixelSize = sprite.pixelSize = new Vector2(__width, __height);
+		__set.sprites.Add(sprite);
+	}
+	
 	// ---- race
 	
 	// ---- audio
