@@ -431,6 +431,9 @@ public class AudioSync : ScriptableObject {
 	{
 		SortEvents ();
 		
+		// the file is read back with the invariant culture, so it is written with it too
+		CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 		StringBuilder sb = new StringBuilder ();
 		sb.Append ("AudioSync\n");
 		sb.Append (spriteSetFile + "\n");
@@ -443,6 +446,7 @@ public class AudioSync : ScriptableObject {
 
 		SerializeAudioTimeLine (sb, 0, audioClips);
 		
+		System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 		return sb.ToString ();
 	}
 	

@@ -21,7 +21,9 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static int captureFramerate;
-		public static float deltaTime { get { return Host.FrameStep * timeScale; } }
+		internal static bool _inFixedStep;
+		/// <summary>The frame step; inside FixedUpdate the fixed step, as the engine gives it.</summary>
+		public static float deltaTime { get { return _inFixedStep ? fixedDeltaTime : Host.FrameStep * timeScale; } }
 		public static float time { get { return _time; } }
 		public static float fixedTime { get { return _fixedTime; } }
 		public static int frameCount { get { return _frameCount; } }

@@ -67,6 +67,7 @@ namespace UnityEngine
 			_sceneSetups.Clear(); _sceneOrder.Clear(); _assetBuilders.Clear(); _assets.Clear();
 			_fixedAccumulator = 0;
 			Time.Reset(); Input.Reset(); GUI.Reset(); Application.Reset(); Screen.SetSize(960, 640); Physics.Reset();
+			AudioListener.volume = 1;
 			Camera._current = null;
 			PlayerPrefs.path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "playerprefs-" + Guid.NewGuid().ToString("N") + ".txt");
 		}
@@ -84,7 +85,9 @@ namespace UnityEngine
 			{
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Time._fixedTime += Time.fixedDeltaTime;
+				Time._inFixedStep = true;
 				foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "FixedUpdate", null, false);
+				Time._inFixedStep = false;
 			}
 			Physics.Step();
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "Update", null, false);
@@ -281,7 +284,11 @@ namespace UnityEngine
 			if (go != null)
 			{
 				foreach (Transform c in go.transform._children.ToArray()) DestroyNow(c.gameObject);
-				foreach (Component c in go._components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+				// as the engine does: every component gets OnDisable, then OnDestroy, while its siblings are still there
+				Component[] comps = go._components.ToArray();
+				foreach (Component c in comps) if (c is Behaviour) Disable((Behaviour)c);
+				foreach (Component c in comps) if (c._awoken && c is MonoBehaviour && !c._destroyed) { c._awoken = false; Invoke(c, "OnDestroy", null, false); }
+				foreach (Component c in comps) if (!(c is Transform)) DestroyComponent(c);
 				go._destroyed = true;
 				go.transform._destroyed = true;
 				if (go.transform._parent != null) go.transform._parent._children.Remove(go.transform);
