@@ -49,7 +49,7 @@ public static class Program
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 	static KeyCode Key(string s) { return (KeyCode)Enum.Parse(typeof(KeyCode), s, true); }
 
-	/// <summary>The loaded scene, each active object that draws (name, position, text or sprite) and what the GUI drew.</summary>
+	/// <summary>The loaded scene, each active object that draws (name, position, text or sprite), what plays and what the GUI drew.</summary>
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -67,6 +67,11 @@ public static class Program
 				if (shown != null) sb.Append(" ").Append(c.GetType().Name).Append(": ").Append(shown);
 			}
 			sb.AppendLine();
+		}
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource a = (AudioSource)o;
+			if (a.isPlaying) sb.AppendLine("  audio " + a.clip.name + " on " + a.gameObject.name + " at " + a.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture));
 		}
 		foreach (GUI.Drawn d in GUI.lastFrame)
 			if (d.color.a > 0)
