@@ -21,13 +21,15 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static int captureFramerate;
-		public static float deltaTime { get { return Host.FrameStep * timeScale; } }
+		internal static bool _inFixedStep;
+		/// <summary>The frame's step; inside FixedUpdate, the fixed step, as Unity gives.</summary>
+		public static float deltaTime { get { return _inFixedStep ? fixedDeltaTime : Host.FrameStep * timeScale; } }
 		public static float time { get { return _time; } }
 		public static float fixedTime { get { return _fixedTime; } }
 		public static int frameCount { get { return _frameCount; } }
 		public static float realtimeSinceStartup { get { return _realtime; } }
 		public static float timeSinceLevelLoad { get { return _time - _levelLoadTime; } }
-		internal static void BeginFrame() { if (_frameCount > 0) { _time += deltaTime; _realtime += Host.FrameStep; } }
+		internal static void BeginFrame() { if (_frameCount > 0) { _time += Host.FrameStep * timeScale; _realtime += Host.FrameStep; } }
 		internal static void Reset() { _frameCount = 0; _time = _fixedTime = _levelLoadTime = _realtime = 0; timeScale = 1; fixedDeltaTime = 0.02f; captureFramerate = 0; }
 	}
 

@@ -84,7 +84,9 @@ namespace UnityEngine
 			{
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Time._fixedTime += Time.fixedDeltaTime;
+				Time._inFixedStep = true;
 				foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "FixedUpdate", null, false);
+				Time._inFixedStep = false;
 			}
 			Physics.Step();
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "Update", null, false);
