@@ -45,7 +45,7 @@ public class PickupEffect : MonoBehaviour
 			float energy = Random.Range(0.5f,0.8f);		
 
 			Vector3 velocity = __velocity + up*__up + right*__right;
-			_instance.main.Emit(__pos,velocity,size,energy,Color.white);
+			_instance.support.Emit(__pos,velocity,size,energy,Color.white);
 		}
 	}
 }

@@ -12,6 +12,7 @@ public static class Prefabs
 		// sprites and text
 		
 		// race
+		Host.RegisterAsset("Game/particle_pickup_effect", () => Host.BuildPrefab(BuildPickupEffect));
 		
 		// audio
 		
@@ -24,6 +25,23 @@ public static class Prefabs
 	// ---- sprites and text
 	
 	// ---- race
+	
+	/// <summary>The pickup burst: a PickupEffect with its large-particle (main) and small-particle (support) emitters.</summary>
+	static GameObject BuildPickupEffect()
+	{
+		GameObject go = new GameObject("particle_pickup_effect");
+		PickupEffect effect = go.AddComponent<PickupEffect>();
+		effect.main = BuildEmitter("main", go.transform);
+		effect.support = BuildEmitter("support", go.transform);
+		return go;
+	}
+	
+	static ParticleEmitter BuildEmitter(string __name, Transform __parent)
+	{
+		GameObject go = new GameObject(__name);
+		go.transform.parent = __parent;
+		return go.AddComponent<ParticleEmitter>();
+	}
 	
 	// ---- audio
 	
