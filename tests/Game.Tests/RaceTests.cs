@@ -64,9 +64,10 @@ public class RaceTests
 		return t;
 	}
 
-	static void SetField(object o, string name, object value)
+	/// <summary>The view's serialized (private) text fields, as the editor sets them.</summary>
+	static FieldInfo Field(string name)
 	{
-		o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+		return typeof(HalfTimeGUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
 	}
 
 	static void RunUntilZ(Character c, float z)
@@ -83,13 +84,13 @@ public class RaceTests
 		Prefabs.Register();
 		GameLogic.useOpponent = true;
 		Character c = null;
-		Pickup score = null, boost = null;
+		Pickup score = null;
 		HalfTimeGUI gui = null;
 		Host.RegisterScene("RaceA", () =>
 		{
 			c = MakeCharacter();
 			score = MakePickup(Pickup.Type.Score, 5);
-			boost = MakePickup(Pickup.Type.Boost, 10);
+			MakePickup(Pickup.Type.Boost, 10);
 			LoopSequenceTrigger first = Trigger<LoopSequenceTrigger>(15);
 			LoopSequenceTrigger last = Trigger<LoopSequenceTrigger>(20);
 			last.previous = first;
@@ -100,7 +101,7 @@ public class RaceTests
 			Trigger<GoalTrigger>(40);
 			gui = new GameObject("HalfTimeGUI").AddComponent<HalfTimeGUI>();
 			foreach (string f in new[] { "_numScore", "_numScoreDelta", "_numTime", "_txtName" })
-				SetField(gui, f, MakeText(f, gui.transform));
+				Field(f).SetValue(gui, MakeText(f, gui.transform));
 			gui.gameObject.SetActive(false);
 		});
 		List<string> events = new List<string>();
@@ -115,6 +116,7 @@ public class RaceTests
 		crate.rigidbody.velocity = Vector3.one;
 		c.velocity = new Vector3(0, 0, 20);
 		RunUntilZ(c, 45);
+		new GameObject("Anim").AddComponent<TriggerAnimEvent>().TriggerEvent("TutorialStep1");	// an animation event
 		EventDispatcher.RemoveHandler("HalfTime", halfTime);
 		foreach (string e in new[] { "HalfTime", "TutorialStep1", "Voice_Halfway", "SFX_Pickup_Score", "SFX_Pickup_Boost" }) EventDispatcher.RemoveHandler(e, log);
 
@@ -126,11 +128,11 @@ public class RaceTests
 		Assert.Equal(1, c.loopsCompleted);
 		Assert.True(c.recording.halfTimeFrame > 0);
 		Assert.Equal(100, c.recording.halfTimeScore);
-		Assert.Equal(new[] { "SFX_Pickup_Score", "SFX_Pickup_Boost", "HalfTime", "TutorialStep1", "Voice_Halfway" }, events);
+		Assert.Equal(new[] { "SFX_Pickup_Score", "SFX_Pickup_Boost", "HalfTime", "TutorialStep1", "Voice_Halfway", "TutorialStep1" }, events);
 		Assert.True(gui.gameObject.activeSelf);
-		Assert.Equal("Opponent", ((BitmapText)typeof(HalfTimeGUI).GetField("_txtName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui)).text);
-		Assert.Equal("01:01:50", ((BitmapText)typeof(HalfTimeGUI).GetField("_numTime", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui)).text);
-		Assert.Equal("100", ((BitmapText)typeof(HalfTimeGUI).GetField("_numScore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui)).text);
+		Assert.Equal("Opponent", ((BitmapText)Field("_txtName").GetValue(gui)).text);
+		Assert.Equal("01:01:50", ((BitmapText)Field("_numTime").GetValue(gui)).text);
+		Assert.Equal("100", ((BitmapText)Field("_numScore").GetValue(gui)).text);
 		Assert.True(c.goalReached);
 		Assert.Equal(6, Object.FindObjectOfType<PickupEffect>().main.particleCount);
 		Assert.Equal(12, Object.FindObjectOfType<PickupEffect>().support.particleCount);
