@@ -11,6 +11,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Host.frameLog += s => { if (s.StartsWith("Loaded level")) Console.WriteLine(s); };
+		GameServer server = GameServer.Start(GameService.salt, GameServiceOLD.salt);
 		Scenes.Register();
 		Host.LoadFirst(Scenes.Boot);
 		string line;
@@ -26,6 +27,7 @@ public static class Program
 			catch (Exception e) { Console.WriteLine("? " + e.Message); }
 		}
 		Host.Quit();
+		server.Stop();
 		return 0;
 	}
 
