@@ -58,7 +58,7 @@ public class AnalyticsTrackGameSessions : MonoBehaviour
     /// </summary>
     private void OnApplicationQuit()
     {
-        AnalyticsManager.EndTimedEvent("Game");
+        AnalyticsManager.EndTimedEvent("Game session");
 		if(Time.realtimeSinceStartup-_GameTime > 1.0f)
 		{
 			GameService.ReportEvent("playtime",(Time.realtimeSinceStartup-_GameTime).ToString());

@@ -154,7 +154,7 @@ public static class GameService
                     EventDispatcher.SendEvent( "FacebookScoreRegistered", new KeyValuePair<string, int>( __report.id_facebook, __report.score ) );
                 }
  
-                ClearPending();
+                if( __report == __pending ) ClearPending(); // a pending report that failed again stays pending
             }
             else
             {
@@ -254,6 +254,11 @@ public static class GameService
         PlayerPrefs.SetInt( "GameServiceCacheSize", size );
  
         return ScoreReport.FromString( entry0 );
+    }
+ 
+    public static void ReportEvent( string __type, string __data1 )
+    {
+        ReportEvent( __type, __data1, string.Empty, string.Empty );
     }
  
     public static void ReportEvent( string __type, string __data1, string __data2, string __data3 )

@@ -150,6 +150,7 @@ public class HighScoreLogic : MonoBehaviour
                         Destroy(this.gameObject);
                     }
 
+                    GameLogic.gamePause = false; // as the lobby does on close
                     PlatformInterface.CloseWebView();
                 }
                 break;
