@@ -18,6 +18,9 @@ public static class Prefabs
 		// screens
 		
 		// services
+		Host.RegisterAsset("GUI/GUI_HighscoreListFB", () => Host.BuildPrefab(BuildHighscoreListFB));
+		Host.RegisterAsset("GUI/GUI_Highscore", () => Host.BuildPrefab(BuildHighscore));
+		Host.RegisterAsset("Lobby", () => Host.BuildPrefab(BuildLobby));
 		
 	}
 	
@@ -30,5 +33,97 @@ public static class Prefabs
 	// ---- screens
 	
 	// ---- services
+	
+	/// <summary>The highscore list of rows: the frame, the debug text, the spinner, the rows' holder and the row.</summary>
+	static GameObject BuildHighscoreListFB()
+	{
+		GameObject go = new GameObject("GUI_HighscoreListFB");
+		HighscoreListFB view = go.AddComponent<HighscoreListFB>();
+		GameObject[] parts = BuildHighscoreFrame(go);
+		view.scoreHead = parts[0]; view.scoreBTN = parts[1]; view.timeHead = parts[2]; view.timeBTN = parts[3];
+		view.head_main = parts[4]; view.head_track = parts[5]; view._friendsCheckBox = parts[6].GetComponent<SpriteImage>();
+		view.txtDebug = ServicesChild(go, "txtDebug", 10, 630).AddComponent<BitmapText>();
+		view.spinner = ServicesChild(go, "Spinner", 480, 320);
+		view.rowsHolder = ServicesChild(go, "Rows", 80, 500);
+		view.rowsHolder.AddComponent<ScrollingContainerVertical>();
+		view.rowArt = BuildHighscoreRow();
+		return go;
+	}
+	
+	/// <summary>One row: the place, name and score texts and the player's picture.</summary>
+	static GameObject BuildHighscoreRow()
+	{
+		GameObject go = new GameObject("HighscoreRow");
+		HighscoreListRow row = go.AddComponent<HighscoreListRow>();
+		row.image = ServicesChild(go, "Picture", 0, 0).AddComponent<RemoteImage>();
+		row.image.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+		row.title = ServicesChild(go, "Title", 110, 90).AddComponent<BitmapText>();
+		row.description = ServicesChild(go, "Description", 110, 40).AddComponent<BitmapText>();
+		return go;
+	}
+	
+	/// <summary>The highscore page in the web view: the frame and the web view's corners.</summary>
+	static GameObject BuildHighscore()
+	{
+		GameObject go = new GameObject("GUI_Highscore");
+		HighScoreLogic view = go.AddComponent<HighScoreLogic>();
+		GameObject[] parts = BuildHighscoreFrame(go);
+		view.scoreHead = parts[0]; view.scoreBTN = parts[1]; view.timeHead = parts[2]; view.timeBTN = parts[3];
+		view.head_main = parts[4]; view.head_track = parts[5]; view._friendsCheckBox = parts[6].GetComponent<SpriteImage>();
+		BuildWebCorners(go);
+		return go;
+	}
+	
+	/// <summary>The lobby: the web view's corners.</summary>
+	static GameObject BuildLobby()
+	{
+		GameObject go = new GameObject("Lobby");
+		go.AddComponent<LobbyLogic>();
+		BuildWebCorners(go);
+		return go;
+	}
+	
+	/// <summary>Center/web1 (top left) and Center/web2 (bottom right) at screen pixels.</summary>
+	static void BuildWebCorners(GameObject go)
+	{
+		GameObject center = ServicesChild(go, "Center", 0, 0);
+		ServicesChild(center, "web1", 40, 560);
+		ServicesChild(center, "web2", 920, 80);
+	}
+	
+	/// <summary>The highscore views' frame: a sprite camera at pixels and the buttons sending BTNAction; gives the
+	/// score head, BTN_Poeng, the time head, BTN_Time, the main and track heads and the friends check box.</summary>
+	static GameObject[] BuildHighscoreFrame(GameObject go)
+	{
+		go.AddComponent<Camera>().orthographic = true;
+		go.AddComponent<SpriteCamera>();
+		GameObject venner = ServicesButton(go, "BTN_Venner", 430, 10);
+		GameObject checkBox = ServicesChild(venner, "CheckBox", 0, 0);
+		checkBox.AddComponent<SpriteImage>();
+		ServicesButton(go, "BTN_Prev", 10, 10);
+		ServicesButton(go, "BTN_Next", 850, 10);
+		ServicesButton(go, "BTN_CloseHS", 850, 570);
+		return new GameObject[] {
+			ServicesChild(go, "ScoreHead", 600, 520), ServicesButton(go, "BTN_Poeng", 600, 570),
+			ServicesChild(go, "TimeHead", 720, 520), ServicesButton(go, "BTN_Time", 720, 570),
+			ServicesChild(go, "Head_Main", 10, 570), ServicesChild(go, "Head_Track", 10, 570), checkBox };
+	}
+	
+	static GameObject ServicesButton(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = ServicesChild(parent, name, x, y);
+		InputButton button = go.AddComponent<InputButton>();
+		button.type = InputButton.ButtonType.OneShot;
+		button.eventHandler = "BTNAction";
+		return go;
+	}
+	
+	static GameObject ServicesChild(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, 10);
+		return go;
+	}
 	
 }
