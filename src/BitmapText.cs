@@ -282,6 +282,9 @@ public class BitmapText : MonoBehaviour
         {
             mesh        = currentFont.BuildMesh(mesh, text, lineSpacing, _scaledLineWidth, _horizontalAlignment, _verticalAlignment, _autoLineBreak, _clipLine, _defaultColor, _meshScale);
             mf.mesh     = mesh;
+            // UpdateTextBuffer's buffers and second mesh hold the old text's vertex count
+            _vertices   = null;
+            mesh2       = null;
             
             renderer.sharedMaterial = (useTintMaterial ? currentFont.tintedMaterial : currentFont.material);
         }

@@ -544,6 +544,7 @@ public class SpriteNumber : SpriteSetMaterial
 			// triangles are set.
 			this._mesh.vertices = this._vertices;
 			this._mesh.uv = this._uvs;
+			this._mesh.colors = this._colors;
 			this._mesh.triangles = triangles;
 		}
 		// Templates are rebuilt on every Setup because their offsets depend on spacing and
