@@ -232,6 +232,38 @@ public class SpritesTests
 		Assert.Equal(new Vector3(22, -19, 0), m.vertices[8]);
 	}
 
+	[Fact]
+	public void SpriteNumberDropsDigitsPastMaxDigitsAndShowsMinusOnlyInASpareQuad()
+	{
+		Host.Reset();
+		string[] digits = new string[10];
+		for (int i = 0; i < 10; i++) digits[i] = "menu." + i;
+		SpriteNumber n = Make<SpriteNumber>("Score", c => { c.spriteSet = Prefabs.SpriteSet(); c.guids = digits; c.negPrefixGUID = "menu.minus"; });
+		n.maxDigits = 3;
+		n.number = 12345;
+		Assert.Equal(UV(40, 16), MeshOf(n).uv[10]);
+		Assert.Equal(new Vector3(-30, 0, 0), MeshOf(n).vertices[8]);
+		n.number = -123;
+		Assert.Equal(UV(20, 16), MeshOf(n).uv[10]);
+		n.maxDigits = 4;
+		Assert.Equal(UV(110, 16), MeshOf(n).uv[14]);
+	}
+
+	[Fact]
+	public void ShrinkWrappedSourceKeepsItsClipOffsetInThePackedRect()
+	{
+		Host.Reset();
+		Texture2D icon = Filled(16, 16, new Color(1, 1, 1, 0));
+		icon.SetPixels(6, 6, 4, 4, Filled(4, 4, Color.white).GetPixels());
+		TexturePacker packer = new TexturePacker { shrinkWrapSources = true };
+		Assert.True(packer.PackTextures(new[] { icon }));
+		PackedTexRect r = packer.packedRects[0];
+		Assert.Equal(6, r.width);
+		Assert.Equal(16, r.sourceWidth);
+		Assert.Equal(new Vector2(5 / 16f, 5 / 16f), r.GetNormalizedPadding());
+		Assert.Equal(Color.white, packer.result.GetPixel(Mathf.RoundToInt(r.packedRect.x * 32) + 1, Mathf.RoundToInt(r.packedRect.y * 32) + 1));
+	}
+
 	static SpriteCamera AnchoredCamera(out Transform __topRight, out Transform __middle, out Transform __between)
 	{
 		GameObject go = new GameObject("UICamera");
