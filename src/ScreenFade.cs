@@ -170,6 +170,7 @@ public class ScreenFade : MonoBehaviour
                         
 						// Stop fading.
 						_fadeDir = 0;
+						_inloadScene = string.Empty; // a later plain fade loads nothing
 
 						// Check if we were waiting for inloading a scene...
 						if (_inloadScene == string.Empty)

@@ -142,5 +142,20 @@ public class Transition_GameOver : MonoBehaviour
 	IEnumerator HideIt()
 	{
 		yield return null;
+		
+		FadeSpriteImage.AddFade( topBlack, -1, true );
+		foreach(GameObject part in new GameObject[] { btne_exit, btn_restart, btn_post, pod_score, pod_time, txt_scorelabel, txt_score, txt_time, shadow_restart })
+			part.SetActiveRecursively( false );
+		foreach(GameObject fade in new GameObject[] { fade_score, fade_time, fade_exit, fade_restart, fade_post })
+		{
+			fade.SetActiveRecursively( true );
+			FadeSplitImage.AddFade( fade, -1, true );
+		}
+		yield return new WaitForSeconds(0.3f);
+		
+		if(sendEventWhenDone != string.Empty)
+		{
+			EventDispatcher.SendEvent( sendEventWhenDone, null );
+		}
 	}//end HideIt()
 }//end class

@@ -16,6 +16,11 @@ public static class Scenes
 		// levels
 		
 		// screens
+		foreach (string poster in PosterScenes)
+		{
+			string name = poster;
+			Host.RegisterScene(name, () => SetupPoster(name));
+		}
 		
 	}
 
@@ -36,5 +41,15 @@ public static class Scenes
 	// ---- levels
 	
 	// ---- screens
+	
+	/// <summary>The loading posters ScreenFade loads over the game during a fade.</summary>
+	public static readonly string[] PosterScenes = { "poster_unlock", "poster_pickupMilk", "poster_pickupScore", "poster_boost",
+		"poster_multiplier", "poster_triks", "poster_star", "poster_replay", "poster_FB" };
+	
+	/// <summary>A poster scene: one loading screen object named after the poster, which ScreenFade removes again.</summary>
+	static void SetupPoster(string __name)
+	{
+		new GameObject(__name).AddComponent<LoadScreenLogic>();
+	}
 	
 }

@@ -92,12 +92,26 @@ namespace UnityEngine
 			foreach (Animation a in Active<Animation>()) a.Step(Time.deltaTime);
 			foreach (AudioSource a in Active<AudioSource>()) a.Step(Time.deltaTime);
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "LateUpdate", null, false);
+			Render();
 			GUI.BeginFrame();
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "OnGUI", null, false);
 			StepCoroutines(true);
 			ProcessDestroyQueue();
 			ProcessLoads();
 			Time._frameCount++;
+		}
+
+		/// <summary>Each enabled camera "renders": its scripts get OnPostRender; Graphics keeps what they drew this frame.</summary>
+		static void Render()
+		{
+			Graphics.drawnMeshes.Clear();
+			foreach (Camera c in Active<Camera>())
+			{
+				Camera._current = c;
+				foreach (Component m in c.gameObject._components.ToArray())
+					if (m is MonoBehaviour && ((MonoBehaviour)m)._started && ((MonoBehaviour)m)._enabled) Invoke(m, "OnPostRender", null, false);
+			}
+			Camera._current = null;
 		}
 
 		static List<T> Active<T>() where T : Behaviour
@@ -211,6 +225,7 @@ namespace UnityEngine
 			{
 				b._onEnabled = true;
 				if (c is MonoBehaviour) Invoke(c, "OnEnable", null, false);
+				if (c is Animation && ((Animation)c).playAutomatically) ((Animation)c).Play();
 			}
 		}
 		static void Disable(Behaviour b)
