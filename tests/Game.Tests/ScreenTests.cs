@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -83,6 +84,26 @@ public class ScreenTests
 		Assert.False(arrow.active);
 		Assert.False(trackName.active);
 		Assert.Contains(Transition_SelectTrack.EVENT_HIDE_COMPLETE, heard.names);
+		Assert.False(go);
+	}
+
+	[Fact]
+	public void ReplayPanelHidesOnStopSendingStopReplayAndGoes()
+	{
+		Host.Reset();
+		using Heard heard = new Heard("StopReplay", Transition_Replay.EVENT_SHOW_COMPLETE, Transition_Replay.EVENT_HIDE_COMPLETE);
+		GameObject go = Panel("Replay");
+		Transition_Replay panel = go.AddComponent<Transition_Replay>();
+		AnimationClip clip = new AnimationClip();
+		clip.name = "Top_Left_In";
+		panel.animations = new[] { Anim("TopLeft") };
+		panel.animations[0].AddClip(clip, clip.name);
+		go.active = true;
+		Host.RunFrames(20);
+		Assert.True(panel.animations[0].IsPlaying("Top_Left_In"));
+		EventDispatcher.SendEvent("BTN_OnStopReplay");
+		Host.RunFrames(25);
+		Assert.Equal(new[] { Transition_Replay.EVENT_SHOW_COMPLETE, "StopReplay", Transition_Replay.EVENT_HIDE_COMPLETE }, heard.names);
 		Assert.False(go);
 	}
 
@@ -344,5 +365,106 @@ public class ScreenTests
 		Assert.Equal(1f, graph.vertices[7].y);
 		Assert.Equal(0.033333f * stats.heightScale, graph.vertices[stats.frames * 2 + 1].y, 3);
 		Assert.Equal(Color.green, graph.colors[stats.frames * 2]);
+	}
+
+	[Fact]
+	public void CharacterSelectionSendsTheChoiceOfItsButtonsAfterHiding()
+	{
+		Host.Reset();
+		using Heard heard = new Heard("SelectSki", "SelectSnowboard", "StartReplay");
+		GameObject go = Panel("CharacterSelection");
+		Transition_CharacterSelectionGUI panel = go.AddComponent<Transition_CharacterSelectionGUI>();
+		foreach (var f in typeof(Transition_CharacterSelectionGUI).GetFields())
+			if (f.FieldType == typeof(GameObject)) f.SetValue(panel, Part(f.Name));
+		panel.frameAnimation = Anim("Frame");
+		panel.topLeft = Anim("TopLeft");
+		panel.replayButtonAnimation = Anim("Replay");
+		go.active = true;
+		Host.RunFrames(90);
+		Assert.True(panel.btn_Ski.active && panel.btn_Snowboard.active && panel.black.active);
+		Assert.False(panel.fade_Ski.active);
+
+		foreach (string choice in new[] { "Ski", "Snowboard" })
+		{
+			EventDispatcher.SendEvent("Event_Select" + choice);
+			Host.RunFrames(70);
+			Assert.False(go.active || panel.btn_Ski.active || panel.black.active);
+			Assert.Equal("Select" + choice, heard.names[heard.names.Count - 1]);
+			go.active = true;
+			Host.RunFrames(80);
+		}
+		EventDispatcher.SendEvent("BTN_Replay");
+		Host.RunFrames(70);
+		Assert.Equal(new[] { "SelectSki", "SelectSnowboard", "StartReplay" }, heard.names);
+	}
+
+	[Fact]
+	public void TutorialStepsShowTheirHintsRespawnOnAFailedStepAndAwardTheTutorialAchievement()
+	{
+		Host.Reset();
+		Prefabs.Register();
+		SettingsLogic.Settings_accelerometer = false;
+		AchievementsData.GetRaceAchievements().Clear();
+		using Heard heard = new Heard("RespawnCharacter");
+		GameObject go = Panel("Tutorial");
+		TutorialLogic tutorial = go.AddComponent<TutorialLogic>();
+		foreach (var f in typeof(TutorialLogic).GetFields())
+			if (f.FieldType == typeof(GameObject)) f.SetValue(tutorial, Part(f.Name));
+		tutorial.tutorialText = Part("Text").AddComponent<BitmapText>();
+		tutorial.tutorialTextLeft = Part("TextLeft").AddComponent<BitmapText>();
+		GameObject cams = Part("Cameras");
+		cams.AddComponent<Camera>().orthographic = true;
+		tutorial.spriteCam = tutorial.spriteCam2 = cams.AddComponent<SpriteCamera>();
+		GameLogic game = Part("Game").AddComponent<GameLogic>();
+		go.active = true;
+		GameObject proxy = Part("Proxy");
+		proxy.active = false;
+		proxy.AddComponent<CharacterCollider>();
+		new GameObject("Box").AddComponent<BoxCollider>().transform.parent = proxy.transform;
+		GameObject rider = Panel("Rider");
+		Character player = rider.AddComponent<Character>();
+		player.collisionProxy = proxy.GetComponent<CharacterCollider>();
+		rider.active = proxy.active = true;
+		Part("Controls_Right_inAir");
+		Part("Controls_Right_onGround");
+		Host.RunFrames(2);
+		EventDispatcher.SendEvent("RespawnCharacter");
+		Assert.True(game.tutorialMode && player.isInTutorial);
+		Assert.False(tutorial.tutorialText.gameObject.active || tutorial.arrow01.active);
+
+		EventDispatcher.SendEvent("TutorialStep1");
+		Assert.Equal(DialogStrings.GetTutorialText1a(), tutorial.tutorialText.text);
+		Assert.True(tutorial.tutorialText.gameObject.active && tutorial.backPlane.active && tutorial.arrow01.active);
+		EventDispatcher.SendEvent("TutorialStep2");
+		Assert.False(tutorial.tutorialText.gameObject.active || tutorial.arrow01.active);
+
+		EventDispatcher.SendEvent("TutorialStep3");
+		Assert.Equal(DialogStrings.GetTutorialText3(), tutorial.tutorialText.text);
+		Assert.True(tutorial.arrow02.active);
+		Assert.Equal(0.5f, Time.timeScale);
+		EventDispatcher.SendEvent("TutorialStep4");
+		Assert.False(tutorial.arrow02.active);
+		int respawns = heard.names.Count;
+		EventDispatcher.SendEvent("TutorialStep5");
+		Assert.Equal(DialogStrings.GetRetryText(), tutorial.tutorialText.text);
+		Assert.Equal(respawns + 1, heard.names.Count);
+
+		player.flipHandler(200);
+		player.grabHandler(300);
+		EventDispatcher.SendEvent("TutorialStep7");
+		Assert.Equal(DialogStrings.GetTutorialText7(), tutorial.tutorialText.text);
+		Assert.Equal(respawns + 1, heard.names.Count);
+		EventDispatcher.SendEvent("TutorialStep8");
+		Assert.Equal(DialogStrings.GetRetryText(), tutorial.tutorialText.text);
+		Assert.Equal(respawns + 2, heard.names.Count);
+
+		player.OnPickupBoost();
+		EventDispatcher.SendEvent("TutorialStep8");
+		Assert.Equal(DialogStrings.GetTutorialText8(), tutorial.tutorialText.text);
+		Assert.True(tutorial.arrow04.active);
+		EventDispatcher.SendEvent("TutorialStep9");
+		Assert.False(tutorial.arrow04.active || tutorial.tutorialText.gameObject.active);
+		Assert.Equal(new ArrayList { 0 }, AchievementsData.GetRaceAchievements());
+		SettingsLogic.Settings_accelerometer = true;
 	}
 }
