@@ -80,12 +80,18 @@ public class iOSRemoteAccelerometer : MonoBehaviour
             //			{'1':'accelerometer','2':'75.400024','3':'0.999','4':'0.084','5':'-0.020'} // 1
 
             string[] parts = input.Split(","[0]);
-            _acc.x = float.Parse(parts[2], CultureInfo.InvariantCulture);
-            _acc.y = float.Parse(parts[3], CultureInfo.InvariantCulture);
-            _acc.z = float.Parse(parts[4], CultureInfo.InvariantCulture);
+            _acc.x = float.Parse(PartValue(parts[2]), CultureInfo.InvariantCulture);
+            _acc.y = float.Parse(PartValue(parts[3]), CultureInfo.InvariantCulture);
+            _acc.z = float.Parse(PartValue(parts[4]), CultureInfo.InvariantCulture);
         }
 
         UpdateAverage(_acc);
+    }
+
+    // A part is 'key':'value' (the last one ends with '}'); the number is the value without its quotes.
+    private static string PartValue(string __part)
+    {
+        return __part.Substring(__part.IndexOf(':') + 1).Trim(' ', '\'', '"', '}');
     }
 
     private void UpdateAverage(Vector3 __newest)
