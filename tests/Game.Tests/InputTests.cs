@@ -102,6 +102,76 @@ public class InputTests
 	}
 
 	[Fact]
+	public void SpriteButtonDrawsItsDownSpriteAndFires()
+	{
+		Host.Reset();
+		SpriteButton b = Under<SpriteButton>(Cam(), "SpriteButton", new Vector3(100, 100, 10));
+		b.spriteSet = Prefabs.SpriteSet();
+		b.defaultGUID = "menu.button";
+		b.downGUID = "menu.button_down";
+		b.type = SpriteButton.ButtonType.OneShot;
+		int fired = 0;
+		b.SetHandler(() => fired++);
+		Input.Tap(new Vector2(130, 110), 2);
+		Host.RunFrames(2);
+		Mesh mesh = b.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(b.spriteSet.FindByID("button_down").source.y, mesh.uv[0].y, 4);
+		Host.RunFrames(1);
+		Assert.Equal(1, fired);
+		Assert.Equal(b.spriteSet.FindByID("button").source.y, mesh.uv[0].y, 4);
+	}
+
+	[Fact]
+	public void OneShotReleasedOutsideOrAfterADragDoesNotFire()
+	{
+		Host.Reset();
+		InputButton b = Button(Cam(), "Cancel", InputButton.ButtonType.OneShot);
+		b.cancelOnDragThreshold = 0.05f;
+		List<object> got = Listen("Test_Cancel");
+		Input.Plan(1, 0, Inside, TouchPhase.Began);
+		Input.Plan(2, 0, Outside, TouchPhase.Ended);
+		Input.Plan(4, 0, new Vector2(110, 110), TouchPhase.Began);
+		Input.Plan(5, 0, new Vector2(270, 110), TouchPhase.Moved);
+		Input.Plan(6, 0, new Vector2(270, 110), TouchPhase.Ended);
+		Host.RunFrames(7);
+		Assert.Empty(got);
+		Assert.False(b.down);
+	}
+
+	[Fact]
+	public void RepeatKeepsToTheTouchThatPressedIt()
+	{
+		Host.Reset();
+		InputButton b = Button(Cam(), "Owned", InputButton.ButtonType.Repeat);
+		List<object> got = Listen("Test_Owned");
+		Input.Plan(1, 0, Inside, TouchPhase.Began);
+		Input.Plan(2, 0, Inside, TouchPhase.Stationary);
+		Input.Plan(2, 1, Outside, TouchPhase.Began);
+		Input.Plan(3, 0, Inside, TouchPhase.Stationary);
+		Input.Plan(3, 1, Outside, TouchPhase.Ended);
+		Host.RunFrames(3);
+		Assert.True(b.down);
+		Assert.Equal(3, got.Count);
+	}
+
+	[Fact]
+	public void HandlerDeregisteredDuringAnEventIsNotCalled()
+	{
+		Host.Reset();
+		new GameObject("Camera").AddComponent<Camera>();
+		int second = 0;
+		InputController.InputHandler later = (e, p) => { second++; return false; };
+		InputController.InputHandler first = null;
+		first = (e, p) => { InputController.Instance.Deregister(later); return false; };
+		InputController.Instance.Register(first, 1);
+		InputController.Instance.Register(later, 2);
+		Input.Tap(Inside);
+		Host.RunFrames(3);
+		InputController.Instance.Deregister(first);
+		Assert.Equal(0, second);
+	}
+
+	[Fact]
 	public void LowerOrderHandlerConsumesFirst()
 	{
 		Host.Reset();

@@ -1,0 +1,114 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	// The button centres the README gives.
+	static readonly Vector2 StartButton = new Vector2(480, 320), Level0 = new Vector2(480, 480), Level1 = new Vector2(480, 384),
+		Level2 = new Vector2(480, 288), GotoMenu = new Vector2(820, 592);
+
+	static void Load(string scene)
+	{
+		Host.Reset();
+		Scenes.Register();
+		// Stand-ins for the level scenes while they are not set up here: the way back only.
+		foreach (string level in Scenes.LevelScenes)
+			if (level != "" && !Host.scenes.Contains(level))
+				Host.RegisterScene(level, Scenes.AddMenuReturn);
+		Host.LoadFirst(scene);
+		Host.RunFrames(2);
+	}
+	static void Tap(Vector2 p)
+	{
+		Input.Tap(p);
+		Host.RunFrames(3);
+	}
+
+	[Fact]
+	public void StartButtonLoadsChooseLevel()
+	{
+		Load("MainMenu");
+		Tap(StartButton);
+		Assert.Equal("Choose_Level", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void LevelButtonLoadsItsScene()
+	{
+		Load("Choose_Level");
+		Tap(Level1);
+		Assert.Equal("level_Cave", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void GotoMenuReturnsToTheMainMenu()
+	{
+		Load("Choose_Level");
+		Tap(Level0);
+		Assert.Equal("level_Forest", Application.loadedLevelName);
+		Tap(GotoMenu);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Tap(StartButton);
+		Tap(GotoMenu);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void EmptySlotLoadsNothing()
+	{
+		Load("Choose_Level");
+		MenuLogic menu = (MenuLogic)UnityEngine.Object.FindObjectOfType(typeof(MenuLogic));
+		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+		Action<string> h = log.Add;
+		Host.frameLog += h;
+		Tap(Level2);
+		Host.frameLog -= h;
+		Assert.Empty(log);
+		Assert.Same(menu, UnityEngine.Object.FindObjectOfType(typeof(MenuLogic)));
+	}
+
+	[Fact]
+	public void LabelsShowTheSceneNamesAfterLevel()
+	{
+		Load("Choose_Level");
+		MenuLogic menu = (MenuLogic)UnityEngine.Object.FindObjectOfType(typeof(MenuLogic));
+		Assert.Equal(new[] { "Forest", "Cave", "" }, Array.ConvertAll(menu.labels, l => l.text));
+		Assert.Contains("BitmapText: \"Cave\"", Program.Look());
+	}
+
+	[Fact]
+	public void CommandInterfaceMenuKeepsTheIpConnectsAndStartsLevelOne()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		Environment.SetEnvironmentVariable("COMMAND_INTERFACE_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+		try
+		{
+			Load("Choose_Level");
+			// The GUI is drawn at 2x (dpi over 200): Connect at (40..240, 100..140), Start game at (200..800, 200..400).
+			new GameObject("CI").AddComponent<CommandInterfaceMenu>();
+			Host.RunFrames(1);
+			GUI.typed = "127.0.0.1";
+			GUI.Click(new Vector2(100, 120));
+			Host.RunFrames(1);
+			Assert.True(listener.Server.Poll(2000000, SelectMode.SelectRead));
+			Assert.Equal("127.0.0.1", PlayerPrefs.GetString("CIIP"));
+			UnityEngine.Object.Destroy(GameObject.Find("CI"));
+			new GameObject("CI").AddComponent<CommandInterfaceMenu>();
+			Host.RunFrames(2);
+			Assert.Contains(GUI.lastFrame, d => d.text == "127.0.0.1");
+			GUI.Click(new Vector2(500, 300));
+			Host.RunFrames(1);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			Assert.Equal(1, Application.loadedLevel);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("COMMAND_INTERFACE_PORT", null);
+			listener.Stop();
+		}
+	}
+}
