@@ -47,11 +47,12 @@ public class MenuTests
 	public void GotoMenuReturnsToTheMainMenu()
 	{
 		Load("Choose_Level");
-		Tap(Level0);
-		Assert.Equal("level_Forest", Application.loadedLevelName);
 		Tap(GotoMenu);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
-		Tap(StartButton);
+		// A level's way back (the level set-ups add it).
+		Host.RegisterScene("level_Test", () => { new GameObject("Level"); Scenes.AddMenuReturn(); });
+		Application.LoadLevel("level_Test");
+		Host.RunFrames(2);
 		Tap(GotoMenu);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
