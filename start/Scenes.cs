@@ -31,7 +31,7 @@ public static class Scenes
 	static void SetupMainMenu()
 	{
 		Transform cam = MenuCamera();
-		MenuLogic(new string[0], new BitmapText[0]);
+		AddMenuLogic(new string[0], new BitmapText[0]);
 		MenuButton(cam, "BTN_Start", "Start", 360, 288, Prefabs.Font(), Prefabs.SpriteSet());
 	}
 
@@ -50,7 +50,7 @@ public static class Scenes
 		BitmapText[] labels = new BitmapText[LevelScenes.Length];
 		for (int i = 0; i < labels.Length; i++)
 			labels[i] = MenuButton(cam, "BTN_" + i, "", 360, 448 - 96 * i, font, sprites);
-		MenuLogic(LevelScenes, labels);
+		AddMenuLogic(LevelScenes, labels);
 		MenuButton(cam, "BTN_GotoMenu", "Menu", 700, 560, font, sprites);
 	}
 	
@@ -58,7 +58,7 @@ public static class Scenes
 	public static void AddMenuReturn()
 	{
 		Transform cam = MenuCamera();
-		MenuLogic(new string[0], new BitmapText[0]);
+		AddMenuLogic(new string[0], new BitmapText[0]);
 		MenuButton(cam, "BTN_GotoMenu", "Menu", 700, 560, Prefabs.Font(), Prefabs.SpriteSet());
 	}
 	
@@ -71,7 +71,7 @@ public static class Scenes
 		return go.transform;
 	}
 	
-	static void MenuLogic(string[] __scenes, BitmapText[] __labels)
+	static void AddMenuLogic(string[] __scenes, BitmapText[] __labels)
 	{
 		MenuLogic menu = new GameObject("MenuLogic").AddComponent<MenuLogic>();
 		menu.scenes = __scenes;

@@ -12,7 +12,6 @@ public class MenuTests
 
 	static void Load(string scene)
 	{
-		Host.Reset();
 		Scenes.Register();
 		// Stand-ins for the level scenes while they are not set up here: the way back only.
 		foreach (string level in Scenes.LevelScenes)
@@ -30,6 +29,7 @@ public class MenuTests
 	[Fact]
 	public void StartButtonLoadsChooseLevel()
 	{
+		Host.Reset();
 		Load("MainMenu");
 		Tap(StartButton);
 		Assert.Equal("Choose_Level", Application.loadedLevelName);
@@ -38,6 +38,7 @@ public class MenuTests
 	[Fact]
 	public void LevelButtonLoadsItsScene()
 	{
+		Host.Reset();
 		Load("Choose_Level");
 		Tap(Level1);
 		Assert.Equal("level_Cave", Application.loadedLevelName);
@@ -46,6 +47,7 @@ public class MenuTests
 	[Fact]
 	public void GotoMenuReturnsToTheMainMenu()
 	{
+		Host.Reset();
 		Load("Choose_Level");
 		Tap(GotoMenu);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -60,6 +62,7 @@ public class MenuTests
 	[Fact]
 	public void EmptySlotLoadsNothing()
 	{
+		Host.Reset();
 		Load("Choose_Level");
 		MenuLogic menu = (MenuLogic)UnityEngine.Object.FindObjectOfType(typeof(MenuLogic));
 		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
@@ -74,6 +77,7 @@ public class MenuTests
 	[Fact]
 	public void LabelsShowTheSceneNamesAfterLevel()
 	{
+		Host.Reset();
 		Load("Choose_Level");
 		MenuLogic menu = (MenuLogic)UnityEngine.Object.FindObjectOfType(typeof(MenuLogic));
 		Assert.Equal(new[] { "Forest", "Cave", "" }, Array.ConvertAll(menu.labels, l => l.text));
@@ -83,6 +87,7 @@ public class MenuTests
 	[Fact]
 	public void CommandInterfaceMenuKeepsTheIpConnectsAndStartsLevelOne()
 	{
+		Host.Reset();
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		Environment.SetEnvironmentVariable("COMMAND_INTERFACE_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
