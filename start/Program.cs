@@ -73,6 +73,7 @@ public static class Program
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
 		{
 			AudioSource a = (AudioSource)o;
+			foreach (AudioClip shot in a.playingOneShots) sb.AppendLine("  audio " + shot.name + " (one shot) on " + a.gameObject.name);
 			if (a.isPlaying) sb.AppendLine("  audio " + a.clip.name + " on " + a.gameObject.name + " at " + a.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture));
 		}
 		foreach (GUI.Drawn d in GUI.lastFrame)

@@ -38,6 +38,14 @@ public static class Scenes
 		Transform cam = MenuCamera();
 		AddMenuLogic(new string[0], new BitmapText[0]);
 		MenuButton(cam, "BTN_Start", "Start", 360, 288, Prefabs.Font(), Prefabs.SpriteSet());
+		// the menu's music, and the intro voice line the Splash asks for when it is done
+		AudioController.SetMusicState(AudioController.musicStates.mainmenu);
+		AudioEventsController.EventGroup intro = new AudioEventsController.EventGroup();
+		intro.audioEvent = "PlayIntroVocalEvent";
+		AudioCollectionEntry line = new AudioCollectionEntry();
+		line.audioClip = (AudioClip)Resources.Load("Audio/Voice_Intro", typeof(AudioClip));
+		intro.audioList.Add(line);
+		new GameObject("AudioEvents").AddComponent<AudioEventsController>().audioEventGroups.Add(intro);
 	}
 
 	// ---- menus

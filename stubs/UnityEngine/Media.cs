@@ -120,7 +120,13 @@ namespace UnityEngine
 		public void Stop() { _playing = false; _time = 0; }
 		public void Pause() { _playing = false; }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) oneShots.Add(new KeyValuePair<AudioClip, float>(c, volumeScale)); }
+		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) { oneShots.Add(new KeyValuePair<AudioClip, float>(c, volumeScale)); _shotEnds.Add(Time.time + c.length); } }
+		[NonSerialized] List<float> _shotEnds = new List<float>();
+		/// <summary>The one-shots still sounding.</summary>
+		public List<AudioClip> playingOneShots
+		{
+			get { List<AudioClip> l = new List<AudioClip>(); for (int i = 0; i < _shotEnds.Count; i++) if (_shotEnds[i] > Time.time) l.Add(oneShots[i].Key); return l; }
+		}
 		void Awake() { if (playOnAwake && clip != null) Play(); }
 		internal void Step(float dt)
 		{
