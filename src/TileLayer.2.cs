@@ -1346,13 +1346,12 @@ public partial class TileLayer : MonoBehaviour
 
     List<List<int>> __islands = BuildMeshIslands();
     
-    if (__islands.Count > 0)
-      CleanupBatches();
+    CleanupBatches();
     
     List<Batch> __batches = new List<Batch>();
     
-    int __batchColumns = _gridWidth / _batchSize;
-    int __batchRows = _gridHeight / _batchSize;
+    int __batchColumns = (_gridWidth + _batchSize - 1) / _batchSize;
+    int __batchRows = (_gridHeight + _batchSize - 1) / _batchSize;
     
     // Build fill map.
     BuildScaledFillMap();

@@ -312,6 +312,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 		int _renderQueue = -1;
 		public int renderQueue { get { return _renderQueue >= 0 ? _renderQueue : 2000; } set { _renderQueue = value; } }
+		Material() { }	// for Instantiate
 		public Material(Shader s) { shader = s; if (s != null) name = s.name; }
 		public Material(Material m) { shader = m.shader; mainTexture = m.mainTexture; mainTextureOffset = m.mainTextureOffset; mainTextureScale = m.mainTextureScale; color = m.color; _renderQueue = m._renderQueue; name = m.name; }
 		public Material(string source) { shader = Shader.Find(source); }

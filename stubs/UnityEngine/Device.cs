@@ -18,11 +18,12 @@ namespace UnityEngine
 	{
 		internal static int _frameCount;
 		internal static float _time, _fixedTime, _levelLoadTime, _realtime;
+		internal static bool _inFixed;	// inside FixedUpdate: deltaTime and time are the fixed step's
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static int captureFramerate;
-		public static float deltaTime { get { return Host.FrameStep * timeScale; } }
-		public static float time { get { return _time; } }
+		public static float deltaTime { get { return _inFixed ? fixedDeltaTime : Host.FrameStep * timeScale; } }
+		public static float time { get { return _inFixed ? _fixedTime : _time; } }
 		public static float fixedTime { get { return _fixedTime; } }
 		public static int frameCount { get { return _frameCount; } }
 		public static float realtimeSinceStartup { get { return _realtime; } }

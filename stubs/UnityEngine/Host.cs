@@ -84,7 +84,9 @@ namespace UnityEngine
 			{
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Time._fixedTime += Time.fixedDeltaTime;
-				foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "FixedUpdate", null, false);
+				Time._inFixed = true;
+				try { foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "FixedUpdate", null, false); }
+				finally { Time._inFixed = false; }
 			}
 			Physics.Step();
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "Update", null, false);

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: plain physics. Colliders are axis-aligned boxes; CharacterController.Move stops
-// against them; triggers report entering and leaving; Raycast hits boxes. Rigidbodies keep their state only.
+// Stand-in for the Unity engine: plain physics. Colliders are boxes (axis-aligned for triggers and rays; turned too for
+// CharacterController.Move, which stops against them and steps up); triggers report entering and leaving; Raycast hits
+// boxes. Rigidbodies keep their state only.
 using System;
 using System.Collections.Generic;
 
@@ -78,6 +79,17 @@ namespace UnityEngine
 				return b;
 			}
 		}
+		/// <summary>The eight corners of the box in the world.</summary>
+		internal Vector3[] corners
+		{
+			get
+			{
+				Vector3 c = localCenter, h = localSize * 0.5f;
+				Vector3[] p = new Vector3[8];
+				for (int i = 0; i < 8; i++) p[i] = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
+				return p;
+			}
+		}
 		public bool Raycast(Ray ray, out RaycastHit hit, float distance)
 		{
 			hit = new RaycastHit();
@@ -131,7 +143,7 @@ namespace UnityEngine
 		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
 	}
 
-	/// <summary>A box (radius wide, height tall) that moves and stops against other colliders, as Unity's capsule does on flat faces.</summary>
+	/// <summary>A box (radius wide, height tall) that moves and stops against other colliders, as Unity's capsule does.</summary>
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
@@ -142,43 +154,73 @@ namespace UnityEngine
 		internal override Vector3 localCenter { get { return center; } }
 		internal override Vector3 localSize { get { return new Vector3(radius * 2, Mathf.Max(height, radius * 2), radius * 2); } }
 
+		/// <summary>Moves in Unity's passes: up by the motion's rise (then by stepOffset when it stood on something and
+		/// goes sideways), sideways along x then z, down by the motion's fall and the step lifted. Each pass stops at
+		/// the first collider in the way, turned boxes too (a slope is met on its face), and reports it.</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
+			bool step = isGrounded && (motion.x != 0 || motion.z != 0);
 			collisionFlags = CollisionFlags.None;
 			Vector3 start = transform.position;
 			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
-			for (int a = 1; a != 3; a = a == 1 ? 0 : a == 0 ? 2 : 3)	// y, then x, then z
-			{
-				if (motion[a] == 0) continue;
-				Bounds me = bounds;
-				float d = motion[a];
-				Collider hit = null;
-				foreach (Collider c in Physics.Solid())
-				{
-					if (c == this || c.transform.IsChildOf(transform)) continue;
-					Bounds o = c.bounds;
-					if (!Overlap(me, o, a)) continue;
-					float gap = d > 0 ? o.min[a] - me.max[a] : o.max[a] - me.min[a];
-					if (d > 0 ? gap >= -1e-4f && gap < d : gap <= 1e-4f && gap > d) { d = gap; hit = c; }
-				}
-				Vector3 step = Vector3.zero; step[a] = d;
-				transform.position += step;
-				if (hit == null) continue;
-				Vector3 n = Vector3.zero; n[a] = motion[a] > 0 ? -1 : 1;
-				collisionFlags |= a != 1 ? CollisionFlags.Sides : motion[a] > 0 ? CollisionFlags.Above : CollisionFlags.Below;
-				Bounds after = bounds;
-				Vector3 p = after.center; p[a] = motion[a] > 0 ? after.max[a] : after.min[a];
-				hits.Add(new ControllerColliderHit { controller = this, collider = hit, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
-			}
+			Pass(1, Mathf.Max(motion.y, 0), motion, hits);
+			float lifted = step ? Pass(1, stepOffset, motion, null) : 0;
+			Pass(0, motion.x, motion, hits);
+			Pass(2, motion.z, motion, hits);
+			Pass(1, Mathf.Min(motion.y, 0) - lifted, motion, hits);
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (ControllerColliderHit h in hits) gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
 			return collisionFlags;
 		}
-		static bool Overlap(Bounds a, Bounds b, int skip)
+		/// <summary>Moves d along axis a up to the first solid collider and returns the distance gone; hits go to
+		/// hits (none when null).</summary>
+		float Pass(int a, float d, Vector3 motion, List<ControllerColliderHit> hits)
 		{
-			for (int i = 0; i < 3; i++)
-				if (i != skip && (a.max[i] <= b.min[i] + 1e-4f || a.min[i] >= b.max[i] - 1e-4f)) return false;
-			return true;
+			if (d == 0) return 0;
+			float want = d;
+			Collider hit = null;
+			Vector3 n = Vector3.zero;
+			foreach (Collider c in Physics.Solid())
+			{
+				if (c == this || c.transform.IsChildOf(transform)) continue;
+				Vector3 cn;
+				float t = Sweep(c, a, d, out cn);
+				if (want > 0 ? t < d : t > d) { d = t; hit = c; n = cn; }
+			}
+			Vector3 step = Vector3.zero; step[a] = d;
+			transform.position += step;
+			if (hit == null || hits == null) return d;
+			collisionFlags |= a != 1 ? CollisionFlags.Sides : want > 0 ? CollisionFlags.Above : CollisionFlags.Below;
+			Bounds after = bounds;
+			Vector3 p = after.center; p[a] = want > 0 ? after.max[a] : after.min[a];
+			hits.Add(new ControllerColliderHit { controller = this, collider = hit, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
+			return d;
+		}
+		/// <summary>How far this box goes along axis a (d signed) before it touches c, and c's face normal there (the
+		/// separating axes are the world's and c's own); d when it stays clear.</summary>
+		float Sweep(Collider c, int a, float d, out Vector3 normal)
+		{
+			normal = Vector3.zero;
+			Bounds me = bounds;
+			Vector3[] corners = c.corners;
+			float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
+			foreach (Vector3 ax in new[] { Vector3.right, Vector3.up, Vector3.forward, c.transform.right, c.transform.up, c.transform.forward })
+			{
+				float r = me.extents.x * Mathf.Abs(ax.x) + me.extents.y * Mathf.Abs(ax.y) + me.extents.z * Mathf.Abs(ax.z);
+				float m = Vector3.Dot(me.center, ax), lo = float.PositiveInfinity, hi = float.NegativeInfinity;
+				foreach (Vector3 q in corners) { lo = Mathf.Min(lo, Vector3.Dot(q, ax)); hi = Mathf.Max(hi, Vector3.Dot(q, ax)); }
+				float v = d * ax[a];
+				if (Mathf.Abs(v) < 1e-6f)
+				{
+					if (m + r <= lo + 1e-4f || m - r >= hi - 1e-4f) return d;
+					continue;
+				}
+				float t0 = v > 0 ? (lo - m - r) / v : (hi - m + r) / v, t1 = v > 0 ? (hi - m + r) / v : (lo - m - r) / v;
+				if (t0 > enter) { enter = t0; normal = v > 0 ? -ax : ax; }
+				exit = Mathf.Min(exit, t1);
+			}
+			if (enter > exit || enter >= 1 || enter * Mathf.Abs(d) < -1e-4f) return d;
+			return enter * d;
 		}
 	}
 
