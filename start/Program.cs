@@ -41,7 +41,7 @@ public static class Program
 				Host.RunFrames(3);
 				break;
 			case "key": Input.Press(Key(w[1])); Host.RunFrames(1); break;
-			case "hold": int n = int.Parse(w[2]); Input.Hold(Key(w[1]), n); Host.RunFrames(n); break;
+			case "hold": int n = int.Parse(w[2]); foreach (string k in w[1].Split('+')) Input.Hold(Key(k), n); Host.RunFrames(n); break;
 			case "look": Console.Write(Look()); break;
 			default: Console.WriteLine("? commands: tap X Y, key NAME, hold NAME N, wait N, look, quit"); break;
 		}

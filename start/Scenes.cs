@@ -139,7 +139,7 @@ public static class Scenes
 	/// <summary>A level scene: a camera; the PlatformLevel holding its TileLayer, built with Setup, Fill and
 	/// SetTileType from rows of cells seen from the top ('#' fill, '/' steep slope up, '\' steep slope down), and
 	/// a FreeLayer of scenery (sprite id, x, y in cells); the Player with its SpriteImage on the ground of column
-	/// playerX.</summary>
+	/// playerX; the way back to the menu.</summary>
 	static void SetupLevel(string[] rows, int playerX, params object[] scenery)
 	{
 		int w = rows[0].Length, h = rows.Length;
@@ -200,6 +200,7 @@ public static class Scenes
 		player.SetActive(true);
 		image.horizontalAlignment = SpriteImage.HorizontalAlignment.Center;
 		image.verticalAlignment = SpriteImage.VerticalAlignment.Center;
+		AddMenuReturn();
 	}
 
 	static SpriteImage.Animation Animation(string name, params string[] guids)
