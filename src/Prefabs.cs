@@ -12,12 +12,26 @@ public static class Prefabs
 		// sprites and text
 		
 		// race
+		Host.RegisterAsset("Game/particle_pickup_effect", () => Host.BuildPrefab(BuildPickupEffect));
 		
 		// audio
+		Host.RegisterAsset("_AudioController", () => Host.BuildPrefab(BuildAudioController));
+		for (int i = 0; i < AudioClipNames.Length; i++)
+		{
+			string name = AudioClipNames[i];
+			float length = AudioClipLengths[i];
+			Host.RegisterAsset("Audio/" + name, () => AudioClip.Create(name, length));
+		}
+		Host.RegisterAsset("Audio/Intro", BuildIntroSync);
 		
 		// screens
+		Host.RegisterAsset("GUI/GUI_Achievements", () => Host.BuildPrefab(BuildAchievementsView));
+		Host.RegisterAsset("GUI/ScoreFlash", () => Host.BuildPrefab(BuildScoreFlash));
 		
 		// services
+		Host.RegisterAsset("GUI/GUI_HighscoreListFB", () => Host.BuildPrefab(BuildHighscoreListFB));
+		Host.RegisterAsset("GUI/GUI_Highscore", () => Host.BuildPrefab(BuildHighscore));
+		Host.RegisterAsset("Lobby", () => Host.BuildPrefab(BuildLobby));
 		
 	}
 	
@@ -69,11 +83,212 @@ public static class Prefabs
 	
 	// ---- race
 	
+	/// <summary>The pickup burst: a PickupEffect with its large-particle (main) and small-particle (support) emitters.</summary>
+	static GameObject BuildPickupEffect()
+	{
+		GameObject go = new GameObject("particle_pickup_effect");
+		PickupEffect effect = go.AddComponent<PickupEffect>();
+		effect.main = BuildEmitter("main", go.transform);
+		effect.support = BuildEmitter("support", go.transform);
+		return go;
+	}
+	
+	static ParticleEmitter BuildEmitter(string __name, Transform __parent)
+	{
+		GameObject go = new GameObject(__name);
+		go.transform.parent = __parent;
+		return go.AddComponent<ParticleEmitter>();
+	}
+	
 	// ---- audio
+	
+	/// <summary>Placeholder clips, Resources "Audio/NAME": a name and a length in seconds (no samples).</summary>
+	static readonly string[] AudioClipNames = { "Music_MainMenu", "Music_Race", "Music_Action", "Voice_Intro", "Voice_SelectTrack", "SFX_Pickup_Boost", "SFX_Pickup_Score", "SFX_ShowTrackImage" };
+	static readonly float[] AudioClipLengths = { 60f, 90f, 90f, 2.5f, 1.5f, 0.5f, 0.3f, 0.8f };
+	
+	static AudioClip LoadClip(string __name)
+	{
+		return (AudioClip)Resources.Load("Audio/" + __name, typeof(AudioClip));
+	}
+	
+	/// <summary>The music player: an AudioSource and the tracks of the music states mainmenu, race, action2.</summary>
+	static GameObject BuildAudioController()
+	{
+		GameObject go = new GameObject("_AudioController");
+		AudioSource source = go.AddComponent<AudioSource>();
+		source.loop = true;
+		source.playOnAwake = false;
+		go.AddComponent<AudioController>().musicTracks = new AudioClip[] { LoadClip("Music_MainMenu"), LoadClip("Music_Race"), LoadClip("Music_Action") };
+		return go;
+	}
+	
+	/// <summary>Resources "Audio/Intro": the intro voice line with its lip-sync (Audio/Intro_Sync.txt) and its frames.</summary>
+	static Object BuildIntroSync()
+	{
+		SpriteSet set = ScriptableObject.CreateInstance<SpriteSet>();
+		set.name = "Intro_Sprites";
+		set.sheetPath = "Audio/Intro_Sheet";
+		string[] frames = { "head", "mouth_closed", "mouth_open" };
+		for (int i = 0; i < frames.Length; i++)
+		{
+			SpriteSet.Sprite frame = new SpriteSet.Sprite();
+			frame.id = frame.guid = frames[i];
+			frame.source = new Rect(i * 0.25f, 0, 0.25f, 1);
+			frame.sourcePixelSize = frame.pixelSize = new Vector2(64, 64);
+			set.sprites.Add(frame);
+		}
+		AudioSyncContainer container = ScriptableObject.CreateInstance<AudioSyncContainer>();
+		container.name = "Intro";
+		container.animationDesc = (TextAsset)Resources.Load("Audio/Intro_Sync", typeof(TextAsset));
+		container.spriteSet = set;
+		container.audioClips.Add(LoadClip("Voice_Intro"));
+		return container;
+	}
 	
 	// ---- screens
 	
+	static GameObject ScreenChild(GameObject __parent, string __name, Vector3 __localPosition)
+	{
+		GameObject go = new GameObject(__name);
+		go.transform.parent = __parent.transform;
+		go.transform.localPosition = __localPosition;
+		return go;
+	}
+	
+	/// <summary>
+	/// The achievements view: a pixel camera with AchievementsLogic, the view with its scrolling rows holder and a close
+	/// button (sends BTNAction), and the row art (an inactive AchievementRow with its title) copied once per achievement.
+	/// </summary>
+	static GameObject BuildAchievementsView()
+	{
+		GameObject root = new GameObject("GUI_Achievements");
+		root.AddComponent<Camera>().orthographic = true;
+		root.AddComponent<SpriteCamera>();
+		AchievementsLogic logic = root.AddComponent<AchievementsLogic>();
+		
+		logic.achievementsView = ScreenChild(root, "AchievementsView", new Vector3(0, 0, 10));
+		logic.rowsHolder = ScreenChild(logic.achievementsView, "Rows", new Vector3(480, 560, 0));
+		logic.rowsHolder.AddComponent<ScrollingContainerVertical>();
+		
+		InputButton close = ScreenChild(logic.achievementsView, "BTN_Close", new Vector3(840, 540, 0)).AddComponent<InputButton>();
+		close.type = InputButton.ButtonType.OneShot;
+		close.eventHandler = "BTNAction";
+		close._size = new Vector2(100, 80);
+		
+		logic.rowArt = ScreenChild(root, "AchievementRow", Vector3.zero);
+		logic.rowArt.AddComponent<AchievementRow>().title = ScreenChild(logic.rowArt, "Title", Vector3.zero).AddComponent<BitmapText>();
+		logic.rowArt.SetActiveRecursively(false);
+		return root;
+	}
+	
+	/// <summary>
+	/// The score flash: Score_01 holding TheScore (its animation, played on show) and the NUM_Score number.
+	/// </summary>
+	static GameObject BuildScoreFlash()
+	{
+		GameObject root = new GameObject("ScoreFlash");
+		root.AddComponent<ScoreFlash>();
+		GameObject theScore = ScreenChild(ScreenChild(root, "Score_01", Vector3.zero), "TheScore", Vector3.zero);
+		AnimationClip clip = new AnimationClip();
+		clip.name = "ScoreFlash";
+		theScore.AddComponent<Animation>().clip = clip;
+		ScreenChild(theScore, "NUM_Score", Vector3.zero).AddComponent<SpriteNumber>();
+		return root;
+	}
+	
 	// ---- services
+	
+	/// <summary>The highscore list of rows: the frame, the debug text, the spinner, the rows' holder and the row.</summary>
+	static GameObject BuildHighscoreListFB()
+	{
+		GameObject go = new GameObject("GUI_HighscoreListFB");
+		HighscoreListFB view = go.AddComponent<HighscoreListFB>();
+		GameObject[] parts = BuildHighscoreFrame(go);
+		view.scoreHead = parts[0]; view.scoreBTN = parts[1]; view.timeHead = parts[2]; view.timeBTN = parts[3];
+		view.head_main = parts[4]; view.head_track = parts[5]; view._friendsCheckBox = parts[6].GetComponent<SpriteImage>();
+		view.txtDebug = ServicesChild(go, "txtDebug", 10, 630).AddComponent<BitmapText>();
+		view.spinner = ServicesChild(go, "Spinner", 480, 320);
+		view.rowsHolder = ServicesChild(go, "Rows", 80, 500);
+		view.rowsHolder.AddComponent<ScrollingContainerVertical>();
+		view.rowArt = BuildHighscoreRow();
+		return go;
+	}
+	
+	/// <summary>One row: the place, name and score texts and the player's picture.</summary>
+	static GameObject BuildHighscoreRow()
+	{
+		GameObject go = new GameObject("HighscoreRow");
+		HighscoreListRow row = go.AddComponent<HighscoreListRow>();
+		row.image = ServicesChild(go, "Picture", 0, 0).AddComponent<RemoteImage>();
+		row.image.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+		row.title = ServicesChild(go, "Title", 110, 90).AddComponent<BitmapText>();
+		row.description = ServicesChild(go, "Description", 110, 40).AddComponent<BitmapText>();
+		return go;
+	}
+	
+	/// <summary>The highscore page in the web view: the frame and the web view's corners.</summary>
+	static GameObject BuildHighscore()
+	{
+		GameObject go = new GameObject("GUI_Highscore");
+		HighScoreLogic view = go.AddComponent<HighScoreLogic>();
+		GameObject[] parts = BuildHighscoreFrame(go);
+		view.scoreHead = parts[0]; view.scoreBTN = parts[1]; view.timeHead = parts[2]; view.timeBTN = parts[3];
+		view.head_main = parts[4]; view.head_track = parts[5]; view._friendsCheckBox = parts[6].GetComponent<SpriteImage>();
+		BuildWebCorners(go);
+		return go;
+	}
+	
+	/// <summary>The lobby: the web view's corners.</summary>
+	static GameObject BuildLobby()
+	{
+		GameObject go = new GameObject("Lobby");
+		go.AddComponent<LobbyLogic>();
+		BuildWebCorners(go);
+		return go;
+	}
+	
+	/// <summary>Center/web1 (top left) and Center/web2 (bottom right) at screen pixels.</summary>
+	static void BuildWebCorners(GameObject go)
+	{
+		GameObject center = ServicesChild(go, "Center", 0, 0);
+		ServicesChild(center, "web1", 40, 560);
+		ServicesChild(center, "web2", 920, 80);
+	}
+	
+	/// <summary>The highscore views' frame: a sprite camera at pixels and the buttons sending BTNAction; gives the
+	/// score head, BTN_Poeng, the time head, BTN_Time, the main and track heads and the friends check box.</summary>
+	static GameObject[] BuildHighscoreFrame(GameObject go)
+	{
+		go.AddComponent<Camera>().orthographic = true;
+		go.AddComponent<SpriteCamera>();
+		GameObject venner = ServicesButton(go, "BTN_Venner", 430, 10);
+		GameObject checkBox = ServicesChild(venner, "CheckBox", 0, 0);
+		checkBox.AddComponent<SpriteImage>();
+		ServicesButton(go, "BTN_Prev", 10, 10);
+		ServicesButton(go, "BTN_Next", 850, 10);
+		ServicesButton(go, "BTN_CloseHS", 850, 570);
+		return new GameObject[] {
+			ServicesChild(go, "ScoreHead", 600, 520), ServicesButton(go, "BTN_Poeng", 600, 570),
+			ServicesChild(go, "TimeHead", 720, 520), ServicesButton(go, "BTN_Time", 720, 570),
+			ServicesChild(go, "Head_Main", 10, 570), ServicesChild(go, "Head_Track", 10, 570), checkBox };
+	}
+	
+	static GameObject ServicesButton(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = ServicesChild(parent, name, x, y);
+		InputButton button = go.AddComponent<InputButton>();
+		button.type = InputButton.ButtonType.OneShot;
+		button.eventHandler = "BTNAction";
+		return go;
+	}
+	
+	static GameObject ServicesChild(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, 10);
+		return go;
+	}
 	
 	// ---- levels
 

@@ -11,6 +11,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Host.frameLog += s => { if (s.StartsWith("Loaded level")) Console.WriteLine(s); };
+		GameServer server = GameServer.Start(GameService.salt, GameServiceOLD.salt);
 		Scenes.Register();
 		Host.LoadFirst(Scenes.Boot);
 		string line;
@@ -26,6 +27,7 @@ public static class Program
 			catch (Exception e) { Console.WriteLine("? " + e.Message); }
 		}
 		Host.Quit();
+		server.Stop();
 		return 0;
 	}
 
@@ -49,7 +51,7 @@ public static class Program
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 	static KeyCode Key(string s) { return (KeyCode)Enum.Parse(typeof(KeyCode), s, true); }
 
-	/// <summary>The loaded scene, each active object that draws (name, position, text or sprite) and what the GUI drew.</summary>
+	/// <summary>The loaded scene, each active object that draws (name, position, text or sprite), what plays and what the GUI drew.</summary>
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -67,6 +69,11 @@ public static class Program
 				if (shown != null) sb.Append(" ").Append(c.GetType().Name).Append(": ").Append(shown);
 			}
 			sb.AppendLine();
+		}
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource a = (AudioSource)o;
+			if (a.isPlaying) sb.AppendLine("  audio " + a.clip.name + " on " + a.gameObject.name + " at " + a.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture));
 		}
 		foreach (GUI.Drawn d in GUI.lastFrame)
 			if (d.color.a > 0)

@@ -19,6 +19,11 @@ public static class Scenes
 		Host.RegisterScene("level_Cave", SetupCave);
 		
 		// screens
+		foreach (string poster in PosterScenes)
+		{
+			string name = poster;
+			Host.RegisterScene(name, () => SetupPoster(name));
+		}
 		
 	}
 
@@ -33,7 +38,7 @@ public static class Scenes
 	static void SetupMainMenu()
 	{
 		Transform cam = MenuCamera();
-		MenuLogic(new string[0], new BitmapText[0]);
+		AddMenuLogic(new string[0], new BitmapText[0]);
 		MenuButton(cam, "BTN_Start", "Start", 360, 288, Prefabs.Font(), Prefabs.SpriteSet());
 	}
 
@@ -52,7 +57,7 @@ public static class Scenes
 		BitmapText[] labels = new BitmapText[LevelScenes.Length];
 		for (int i = 0; i < labels.Length; i++)
 			labels[i] = MenuButton(cam, "BTN_" + i, "", 360, 448 - 96 * i, font, sprites);
-		MenuLogic(LevelScenes, labels);
+		AddMenuLogic(LevelScenes, labels);
 		MenuButton(cam, "BTN_GotoMenu", "Menu", 700, 560, font, sprites);
 	}
 	
@@ -60,7 +65,7 @@ public static class Scenes
 	public static void AddMenuReturn()
 	{
 		Transform cam = MenuCamera();
-		MenuLogic(new string[0], new BitmapText[0]);
+		AddMenuLogic(new string[0], new BitmapText[0]);
 		MenuButton(cam, "BTN_GotoMenu", "Menu", 700, 560, Prefabs.Font(), Prefabs.SpriteSet());
 	}
 	
@@ -73,7 +78,7 @@ public static class Scenes
 		return go.transform;
 	}
 	
-	static void MenuLogic(string[] __scenes, BitmapText[] __labels)
+	static void AddMenuLogic(string[] __scenes, BitmapText[] __labels)
 	{
 		MenuLogic menu = new GameObject("MenuLogic").AddComponent<MenuLogic>();
 		menu.scenes = __scenes;
@@ -212,5 +217,15 @@ public static class Scenes
 	}
 	
 	// ---- screens
+	
+	/// <summary>The loading posters ScreenFade loads over the game during a fade.</summary>
+	public static readonly string[] PosterScenes = { "poster_unlock", "poster_pickupMilk", "poster_pickupScore", "poster_boost",
+		"poster_multiplier", "poster_triks", "poster_star", "poster_replay", "poster_FB" };
+	
+	/// <summary>A poster scene: one loading screen object named after the poster, which ScreenFade removes again.</summary>
+	static void SetupPoster(string __name)
+	{
+		new GameObject(__name).AddComponent<LoadScreenLogic>();
+	}
 	
 }
