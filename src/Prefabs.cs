@@ -206,9 +206,9 @@ public static class Prefabs
 		GameObject[] parts = BuildHighscoreFrame(go);
 		view.scoreHead = parts[0]; view.scoreBTN = parts[1]; view.timeHead = parts[2]; view.timeBTN = parts[3];
 		view.head_main = parts[4]; view.head_track = parts[5]; view._friendsCheckBox = parts[6].GetComponent<SpriteImage>();
-		view.txtDebug = ServicesChild(go, "txtDebug", 10, 630).AddComponent<BitmapText>();
-		view.spinner = ServicesChild(go, "Spinner", 480, 320);
-		view.rowsHolder = ServicesChild(go, "Rows", 80, 500);
+		view.txtDebug = ScreenChild(go, "txtDebug", new Vector3(10, 630, 10)).AddComponent<BitmapText>();
+		view.spinner = ScreenChild(go, "Spinner", new Vector3(480, 320, 10));
+		view.rowsHolder = ScreenChild(go, "Rows", new Vector3(80, 500, 10));
 		view.rowsHolder.AddComponent<ScrollingContainerVertical>();
 		view.rowArt = BuildHighscoreRow();
 		return go;
@@ -219,10 +219,10 @@ public static class Prefabs
 	{
 		GameObject go = new GameObject("HighscoreRow");
 		HighscoreListRow row = go.AddComponent<HighscoreListRow>();
-		row.image = ServicesChild(go, "Picture", 0, 0).AddComponent<RemoteImage>();
+		row.image = ScreenChild(go, "Picture", new Vector3(0, 0, 10)).AddComponent<RemoteImage>();
 		row.image.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-		row.title = ServicesChild(go, "Title", 110, 90).AddComponent<BitmapText>();
-		row.description = ServicesChild(go, "Description", 110, 40).AddComponent<BitmapText>();
+		row.title = ScreenChild(go, "Title", new Vector3(110, 90, 10)).AddComponent<BitmapText>();
+		row.description = ScreenChild(go, "Description", new Vector3(110, 40, 10)).AddComponent<BitmapText>();
 		return go;
 	}
 	
@@ -250,9 +250,9 @@ public static class Prefabs
 	/// <summary>Center/web1 (top left) and Center/web2 (bottom right) at screen pixels.</summary>
 	static void BuildWebCorners(GameObject go)
 	{
-		GameObject center = ServicesChild(go, "Center", 0, 0);
-		ServicesChild(center, "web1", 40, 560);
-		ServicesChild(center, "web2", 920, 80);
+		GameObject center = ScreenChild(go, "Center", new Vector3(0, 0, 10));
+		ScreenChild(center, "web1", new Vector3(40, 560, 10));
+		ScreenChild(center, "web2", new Vector3(920, 80, 10));
 	}
 	
 	/// <summary>The highscore views' frame: a sprite camera at pixels and the buttons sending BTNAction; gives the
@@ -262,33 +262,26 @@ public static class Prefabs
 		go.AddComponent<Camera>().orthographic = true;
 		go.AddComponent<SpriteCamera>();
 		GameObject venner = ServicesButton(go, "BTN_Venner", 430, 10);
-		GameObject checkBox = ServicesChild(venner, "CheckBox", 0, 0);
+		GameObject checkBox = ScreenChild(venner, "CheckBox", new Vector3(0, 0, 10));
 		checkBox.AddComponent<SpriteImage>();
 		ServicesButton(go, "BTN_Prev", 10, 10);
 		ServicesButton(go, "BTN_Next", 850, 10);
 		ServicesButton(go, "BTN_CloseHS", 850, 570);
 		return new GameObject[] {
-			ServicesChild(go, "ScoreHead", 600, 520), ServicesButton(go, "BTN_Poeng", 600, 570),
-			ServicesChild(go, "TimeHead", 720, 520), ServicesButton(go, "BTN_Time", 720, 570),
-			ServicesChild(go, "Head_Main", 10, 570), ServicesChild(go, "Head_Track", 10, 570), checkBox };
+			ScreenChild(go, "ScoreHead", new Vector3(600, 520, 10)), ServicesButton(go, "BTN_Poeng", 600, 570),
+			ScreenChild(go, "TimeHead", new Vector3(720, 520, 10)), ServicesButton(go, "BTN_Time", 720, 570),
+			ScreenChild(go, "Head_Main", new Vector3(10, 570, 10)), ScreenChild(go, "Head_Track", new Vector3(10, 570, 10)), checkBox };
 	}
 	
 	static GameObject ServicesButton(GameObject parent, string name, float x, float y)
 	{
-		GameObject go = ServicesChild(parent, name, x, y);
+		GameObject go = ScreenChild(parent, name, new Vector3(x, y, 10));
 		InputButton button = go.AddComponent<InputButton>();
 		button.type = InputButton.ButtonType.OneShot;
 		button.eventHandler = "BTNAction";
 		return go;
 	}
 	
-	static GameObject ServicesChild(GameObject parent, string name, float x, float y)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 10);
-		return go;
-	}
 	
 	// ---- levels
 

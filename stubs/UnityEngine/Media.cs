@@ -127,7 +127,6 @@ namespace UnityEngine
 		{
 			get { List<AudioClip> l = new List<AudioClip>(); for (int i = 0; i < _shotEnds.Count; i++) if (_shotEnds[i] > Time.time) l.Add(oneShots[i].Key); return l; }
 		}
-		void Awake() { if (playOnAwake && clip != null) Play(); }
 		internal void Step(float dt)
 		{
 			if (!_playing || clip == null) return;
