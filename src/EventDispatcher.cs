@@ -10,6 +10,12 @@ public static class EventDispatcher
 	
 	static Dictionary<string, List<EventHandler>> _handlers = new Dictionary<string, List<EventHandler>>();
 	
+	// A web view's clicked link "callback://NAME" is sent as the event NAME.
+	static EventDispatcher()
+	{
+		PlatformInterfaceManager.webLinkClicked += __link => { if (__link.StartsWith("callback://")) SendEvent(__link.Substring(11)); };
+	}
+	
 	public static void AddHandler(string __event, EventHandler __handler)
 	{
 		List<EventHandler> __list;

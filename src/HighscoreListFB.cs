@@ -157,7 +157,7 @@ public class HighscoreListFB : MonoBehaviour {
 			
 		string __friends = _onlyFriends == true ? FacebookBase.Instance.GetUserListIDs() : string.Empty;
 		
-		__url.Append("http://scores.example/scoreJSON.php?friends=" + __friends + "&key=score&page=" + _pageIndex + "&limit=" + PAGE_LIMIT + "&totalPages=" + _totalPages + "&uid=" + FacebookBase.Instance.GetUID());
+		__url.Append("http://scores.example/scoreJSON.php?friends=" + __friends + "&key=" + (_listType == SortType.score ? "score" : "time") + "&page=" + _pageIndex + "&limit=" + PAGE_LIMIT + "&totalPages=" + _totalPages + "&uid=" + FacebookBase.Instance.GetUID());
 	
 		
 		string __strURL = __url.ToString();

@@ -50,7 +50,8 @@ public static class Prefabs
 	
 	/// <summary>
 	/// The menu sprites on the placeholder sheet Sprites/Menu.png (Sprites/Menu_Low.png for low-res players): "button"
-	/// (first: what a SpriteImage without animations shows), "button_down", "panel", the digits "0".."9" and "minus";
+	/// (first: what a SpriteImage without animations shows), "button_down", "panel", the digits "0".."9", "minus" and
+	/// the check box's "checkbox" (off) and "checkbox_on";
 	/// each guid is "menu." + id. Each call builds a new one.
 	/// </summary>
 	public static SpriteSet SpriteSet()
@@ -68,6 +69,8 @@ public static class Prefabs
 		for (int i = 0; i < 10; i++)
 			AddSprite(set, i.ToString(), i * 10, 0, 10, 16);
 		AddSprite(set, "minus", 100, 0, 10, 16);
+		AddSprite(set, "checkbox", 96, 96, 16, 16);
+		AddSprite(set, "checkbox_on", 112, 96, 16, 16);
 		return set;
 	}
 	
@@ -263,7 +266,14 @@ public static class Prefabs
 		go.AddComponent<SpriteCamera>();
 		GameObject venner = ServicesButton(go, "BTN_Venner", 430, 10);
 		GameObject checkBox = ScreenChild(venner, "CheckBox", new Vector3(0, 0, 10));
-		checkBox.AddComponent<SpriteImage>();
+		SpriteImage box = checkBox.AddComponent<SpriteImage>();
+		// its frames off and on, set by the view (not played)
+		SpriteImage.Animation states = new SpriteImage.Animation();
+		states.frames.Add(new SpriteImage.Frame { guid = "menu.checkbox" });
+		states.frames.Add(new SpriteImage.Frame { guid = "menu.checkbox_on" });
+		box.animations.Add(states);
+		box.enabled = false;
+		box.spriteSet = SpriteSet();
 		ServicesButton(go, "BTN_Prev", 10, 10);
 		ServicesButton(go, "BTN_Next", 850, 10);
 		ServicesButton(go, "BTN_CloseHS", 850, 570);

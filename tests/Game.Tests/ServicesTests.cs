@@ -96,7 +96,7 @@ public class ServicesTests
 		for (int i = 0; i < 25; i++)
 		{
 			PlayerPrefs.SetString("gameservice_usid", "rp_player" + i);
-			GameService.ReportScore(100 + i, 60f, 1, false);
+			GameService.ReportScore(100 + i, i == 2 ? 45f : 60f, 1, false);
 		}
 		FacebookBase.Instance.LogIn(null);
 		Host.RunFrames(2);
@@ -117,8 +117,11 @@ public class ServicesTests
 		Assert.Equal(new[] { "26. Player Score: 100" }, Rows(view));
 		Tap(view.gameObject, "BTN_Prev");
 		Assert.Equal(25, Rows(view).Length);
+		Tap(view.gameObject, "BTN_Time");
+		Assert.Equal(new[] { "1. Player Score: 102", "2. User 1 Score: 5000" }, Rows(view).Take(2));
 		Tap(view.gameObject, "BTN_Venner");
 		Assert.Equal(new[] { "1. User 1 Score: 5000" }, Rows(view));
+		Assert.Equal(112f / 128f, view._friendsCheckBox.GetComponent<MeshFilter>().sharedMesh.uv.Min(uv => uv.x), 4);	// the "checkbox_on" frame
 		Tap(view.gameObject, "BTN_CloseHS");
 		Assert.True(view == null);
 		Assert.Equal(1f, Time.timeScale);
@@ -135,7 +138,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void LobbyOpensTheLobbyPageAndClosesOnCloselobby()
+	public void LobbyOpensTheLobbyPageAndItsLinksGoToTheStudioAndClose()
 	{
 		Host.Reset();
 		Scenes.Register();
@@ -148,7 +151,12 @@ public class ServicesTests
 		Assert.Contains("callback://closelobby", new WWW(PlatformInterface.url).text);
 		server.Stop();
 
-		EventDispatcher.SendEvent("closelobby", null);
+		PlatformInterfaceManager.ClickLink("http://www.studio.example/closelobby");
+		PlatformInterfaceManager.ClickLink("callback://gotoRP");
+		Host.RunFrames(1);
+		Assert.True(PlatformInterface.isOpen);
+		Assert.Equal("http://www.studio.example", Application.openedURLs.Last());
+		PlatformInterfaceManager.ClickLink("callback://closelobby");
 		Host.RunFrames(1);
 		Assert.False(PlatformInterface.isOpen);
 		Assert.False(GameLogic.gamePause);
@@ -214,5 +222,27 @@ public class ServicesTests
 		Host.RunFrames(1);
 		server.Stop();
 		Assert.InRange(float.Parse(server.events.Single(e => e["type"] == "playtime")["data1"]), 1.9f, 2.1f);
+	}
+
+	[Fact]
+	public void AnalyticsLogsEventsAndTimedEventsWithTheirParametersAndDuration()
+	{
+		Host.Reset();
+		List<string> log = new List<string>();
+		System.Action<string> h = log.Add;
+		Host.frameLog += h;
+		AnalyticsTracker.Track("Race", new Dictionary<string, string> { { "track", "Forest" } }, true);
+		AnalyticsTracker.Track("Menu", false);
+		Host.RunFrames(120);
+		Object.Destroy(GameObject.Find("_AnalyticsTracker_Race"));
+		Object.Destroy(GameObject.Find("_AnalyticsTracker_Menu"));
+		Host.RunFrames(1);
+		AnalyticsManager.EndTimedEvent("Race");	// a second end: harmless, nothing logged
+		GameObject.Find("_AnalyticsController").SendMessage("OnApplicationPause", false);
+		Host.RunFrames(60);
+		Host.Quit();
+		Host.frameLog -= h;
+		Assert.Equal(new[] { "Analytics: timed event Race (track=Forest)", "Analytics: event Menu", "Analytics: end of Race after 2 s",
+			"Analytics: timed event Game", "Analytics: end of Game (QuitLevel=Menu) after 1 s" }, log.Where(l => l.StartsWith("Analytics:") && !l.Contains("session")));
 	}
 }
