@@ -104,6 +104,10 @@ public static class Scenes
 		image.spriteSet = __sprites;
 		image.spriteGUID = "menu.button";
 		image.horizontalAlignment = SplitImage.HorizontalAlignment.Left;
+		// the 64x32 sprite's 8-pixel borders round its centre, the whole panel 240x64
+		image.offsetMin = new Vector2(8, 8);
+		image.offsetMax = new Vector2(56, 24);
+		image.defineInnerArea = false;
 		image.width = 240;
 		image.height = 64;
 		InputButton button = go.AddComponent<InputButton>();

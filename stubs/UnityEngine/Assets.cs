@@ -124,9 +124,11 @@ namespace UnityEngine
 		{
 			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) _pixels[(y + j) * _width + x + i] = c[j * w + i];
 		}
-		public Color GetPixelBilinear(float u, float v)
+		/// <summary>UV (0,0) is the bottom-left texel, UV (i/width) texel i, as in the engine.</summary>
+		public Color GetPixelBilinear(float u, float v) { return Bilinear(u * _width, v * _height); }
+		/// <summary>Blends the four texels about a point in texels (texel i at i).</summary>
+		internal Color Bilinear(float x, float y)
 		{
-			float x = u * _width - 0.5f, y = v * _height - 0.5f;
 			int x0 = Mathf.FloorToInt(x), y0 = Mathf.FloorToInt(y);
 			float fx = x - x0, fy = y - y0;
 			Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
@@ -533,7 +535,7 @@ namespace UnityEngine
 			if (t == null || dst == null) return;
 			for (int y = 0; y < dst.height; y++)
 				for (int x = 0; x < dst.width; x++)
-					dst._pixels[y * dst.width + x] = t.GetPixelBilinear((x + 0.5f) / dst.width, (y + 0.5f) / dst.height);
+					dst._pixels[y * dst.width + x] = t.Bilinear((x + 0.5f) / dst.width * t.width - 0.5f, (y + 0.5f) / dst.height * t.height - 0.5f);
 		}
 	}
 

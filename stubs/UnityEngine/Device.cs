@@ -22,8 +22,8 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static int captureFramerate;
 		internal static bool _inFixedStep;
-		/// <summary>The frame step; inside FixedUpdate the fixed step, as the engine gives it.</summary>
-		public static float deltaTime { get { return _inFixedStep ? fixedDeltaTime : Host.FrameStep * timeScale; } }
+		/// <summary>The frame step (1/captureFramerate while that is above 0); inside FixedUpdate the fixed step, as the engine gives it.</summary>
+		public static float deltaTime { get { return _inFixedStep ? fixedDeltaTime : (captureFramerate > 0 ? 1f / captureFramerate : Host.FrameStep) * timeScale; } }
 		public static float time { get { return _time; } }
 		public static float fixedTime { get { return _fixedTime; } }
 		public static int frameCount { get { return _frameCount; } }

@@ -97,7 +97,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "LateUpdate", null, false);
 			Render();
 			GUI.BeginFrame();
-			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) Invoke(m, "OnGUI", null, false);
+			// each OnGUI starts from the identity matrix, as in the engine
+			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (m._started) { GUI.matrix = Matrix4x4.identity; Invoke(m, "OnGUI", null, false); }
 			StepCoroutines(true);
 			ProcessDestroyQueue();
 			ProcessLoads();

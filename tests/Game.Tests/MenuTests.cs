@@ -117,4 +117,38 @@ public class MenuTests
 			listener.Stop();
 		}
 	}
+
+	[Fact]
+	public void MenuButtonIsANineSlicePanelOfItsSize()
+	{
+		Host.Reset();
+		Load("MainMenu");
+		Mesh m = GameObject.Find("BTN_Start").GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(new Vector3(8, 8, 0), m.vertices[5]);
+		Assert.Equal(new Vector3(232, 56, 0), m.vertices[10]);
+		Assert.Equal(new Vector3(240, 64, 0), m.vertices[15]);
+		Assert.Equal(new Vector2(56 / 128f, 120 / 128f), m.uv[10]);
+		Assert.Equal(new Vector2(64 / 128f, 1), m.uv[15]);
+	}
+
+	[Fact]
+	public void CommandInterfaceMenuStartsLevelOneAfterTheBootAt160Dpi()
+	{
+		Host.Reset();
+		Scenes.Register();
+		Host.LoadFirst(Scenes.Boot);
+		Host.RunFrames(410);
+		Tap(StartButton);
+		Assert.Equal("Choose_Level", Application.loadedLevelName);
+		Screen.dpi = 160;
+		try
+		{
+			new GameObject("CI").AddComponent<CommandInterfaceMenu>();
+			Host.RunFrames(1);
+			GUI.Click(new Vector2(250, 150));
+			Host.RunFrames(1);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+		finally { Screen.dpi = 326; }
+	}
 }

@@ -379,6 +379,34 @@ public class SpritesTests
 	}
 
 	[Fact]
+	public void ScaledCopySamplesTexelIAtUVIOverWidth()
+	{
+		Host.Reset();
+		Texture2D bars = Filled(8, 2, Color.blue);
+		bars.SetPixels(0, 0, 4, 2, Filled(4, 2, Color.red).GetPixels());
+		Assert.Equal(new[] { Color.red, Color.red, Color.blue, Color.blue }, TextureUtils.CreateScaledCopy(bars, 0.5f).GetPixels());
+		Texture2D pair = Filled(2, 1, Color.blue);
+		pair.SetPixel(0, 0, Color.red);
+		pair.wrapMode = TextureWrapMode.Clamp;
+		Color purple = Color.Lerp(Color.red, Color.blue, 0.5f);
+		Assert.Equal(new[] { Color.red, purple, Color.blue, Color.blue }, TextureUtils.CreateScaledCopy(pair, 2).GetPixels(0, 0, 4, 1));
+	}
+
+	[Fact]
+	public void CaptureFramesStepsGameTimeByItsFramerate()
+	{
+		Host.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "capture-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		new GameObject("Capture").AddComponent<CaptureFrames>().fileName = Path.Combine(dir, "Capture_");
+		Host.RunFrames(1);
+		float start = Time.time;
+		Host.RunFrames(5);
+		Assert.Equal(0.2f, Time.time - start, 4);
+		Directory.Delete(dir, true);
+	}
+
+	[Fact]
 	public void RemoteImageShowsTheServedPictureAndCaptureFramesWritesPngs()
 	{
 		Host.Reset();
