@@ -402,10 +402,11 @@ public class AudioEventsController : MonoBehaviour
 
                             Debug.Log("Adding " + eventName + " voice clip to play queue");
 
-                            VoiceAudioManager.PlayVoice(new SyncAnimationContainer(group.syncPlayers, animationNames.ToArray()), group.priority, group.queue);
-
-                            group.played = true;
-                            group.lastPlayedTime = Time.timeSinceLevelLoad;
+                            if(VoiceAudioManager.PlayVoice(new SyncAnimationContainer(group.syncPlayers, animationNames.ToArray()), group.priority, group.queue))
+                            {
+                                group.played = true;
+                                group.lastPlayedTime = Time.timeSinceLevelLoad;
+                            }
                         }
                         else
                         {

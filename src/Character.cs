@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The racing character. Its collision proxy (a CharacterCollider, unparented) follows it and meets the triggers:
 /// pickups add to score or boost, the goal and completed loops are counted, a landing from the air sends
-/// "CharacterHardLand". It starts, and respawns on "RespawnCharacter", at its start pose: it sends "ResetLevel" and
-/// then "CharacterRespawned" with itself. Each physics step it moves by its velocity and records a frame.
+/// "CharacterHardLand". It starts, and respawns on "RespawnCharacter", at its start pose: it re-arms the half-time
+/// triggers, sends "ResetLevel" and then "CharacterRespawned" with itself. Each physics step it moves by its
+/// velocity and records a frame.
 /// </summary>
 public class Character : MonoBehaviour
 {
@@ -81,6 +82,8 @@ public class Character : MonoBehaviour
 		recording = new CharacterRecording();
 		MoveProxy();
 		
+		foreach (HalfTimeTrigger trigger in Support.FindObjectsOfType<HalfTimeTrigger>())
+			trigger.ResetState();
 		EventDispatcher.SendEvent("ResetLevel", this);
 		EventDispatcher.SendEvent("CharacterRespawned", this);
 	}

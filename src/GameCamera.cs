@@ -59,6 +59,7 @@ public class GameCamera : MonoBehaviour
 		transform.rotation = _startRot;
 
 		camera.fieldOfView = _startFOV;
+		_targetFOV = _startFOV;
 		_delay = CAM_START_DELAY;
 	}
 

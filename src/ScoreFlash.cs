@@ -52,10 +52,16 @@ public class ScoreFlash : MonoBehaviour
     
     public static void FlashScore(float __score)
     {
+        FlashScore(Mathf.RoundToInt(__score));
     }
     
     public static void FlashScore(int __score)
     {
+        Init();
+        _Instance._theScore.SetActiveRecursively(true);
+        _Instance._scoreNumber.number = __score;
+        _Instance._anim.Play();
+        _Instance.enabled = true;
     }	
     
     public static void TestScore()

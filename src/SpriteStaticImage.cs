@@ -468,20 +468,21 @@ public class SpriteStaticImage : SpriteSetMaterial
 	
 	private void UpdateMeshData ()
 	{
-		// Sorts the array in place, so afterwards a slot is no longer tied to its sprite index;
+		// Sorts a copy, so each slot stays tied to its sprite index;
 		// Array.Sort is unstable, so sprites with equal depth have no fixed order.
-		Array.Sort(_deformedSprites);
-		for (int i = 0; i < _deformedSprites.Length; ++i)
+		DeformedSprite[] sorted = (DeformedSprite[])_deformedSprites.Clone();
+		Array.Sort(sorted);
+		for (int i = 0; i < sorted.Length; ++i)
 		{
-			_vertices[i * 4] = _deformedSprites[i].v0;
-			_vertices[i * 4 + 1] = _deformedSprites[i].v1;
-			_vertices[i * 4 + 2] = _deformedSprites[i].v2;
-			_vertices[i * 4 + 3] = _deformedSprites[i].v3;
+			_vertices[i * 4] = sorted[i].v0;
+			_vertices[i * 4 + 1] = sorted[i].v1;
+			_vertices[i * 4 + 2] = sorted[i].v2;
+			_vertices[i * 4 + 3] = sorted[i].v3;
 			
-			_uvs[i * 4] = _deformedSprites[i].uv0;
-			_uvs[i * 4 + 1] = _deformedSprites[i].uv1;
-			_uvs[i * 4 + 2] = _deformedSprites[i].uv2;
-			_uvs[i * 4 + 3] = _deformedSprites[i].uv3;
+			_uvs[i * 4] = sorted[i].uv0;
+			_uvs[i * 4 + 1] = sorted[i].uv1;
+			_uvs[i * 4 + 2] = sorted[i].uv2;
+			_uvs[i * 4 + 3] = sorted[i].uv3;
 		}
 	}
 	

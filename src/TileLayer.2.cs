@@ -1235,7 +1235,8 @@ public partial class TileLayer : MonoBehaviour
     int __fx = x / _fillScale;
     int __fy = y / _fillScale;
     
-    Rect __r = _fillMap[__fx + __fy * _fillMapWidth];
+    // Halves that run off the grid take the piece at the fill map's edge.
+    Rect __r = _fillMap[Mathf.Clamp(__fx, 0, _fillMapWidth - 1) + __fy * _fillMapWidth];
     float __sx = Mathf.InverseLerp(__fx * _fillScale, (__fx + 1) * _fillScale, x);
     float __sy = Mathf.InverseLerp(__fy * _fillScale, (__fy + 1) * _fillScale, y);
     

@@ -273,6 +273,32 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void ADroppedSyncVoiceLinePlaysWhenSentAgain()
+	{
+		Host.Reset();
+		Scenes.Register();
+		SettingsLogic.Settings_sfx = true;
+		AudioSyncPlayer player = IntroPlayer(false);
+		AudioEventsController.EventGroup g = new AudioEventsController.EventGroup();
+		g.audioEvent = "PlayIntroVocalEvent";
+		g.queue = false;
+		g.toggleSyncPlayer = true;
+		g.syncPlayers = new AudioSyncPlayer[] { player };
+		AudioEventsController.StringList names = new AudioEventsController.StringList();
+		names.Add("intro");
+		g.syncAnimations.Add(names);
+		Events(g);
+		Host.RunFrames(20);
+		VoiceAudioManager.PlayVoice(Clip("Voice_SelectTrack"), false, false);
+		EventDispatcher.SendEvent("PlayIntroVocalEvent", null);
+		Host.RunFrames(120);
+		Assert.False(VoiceAudioManager.isPlaying);
+		EventDispatcher.SendEvent("PlayIntroVocalEvent", null);
+		Host.RunFrames(20);
+		Assert.Equal("Voice_Intro", player.audio.clip.name);
+	}
+
+	[Fact]
 	public void AudioSyncFileRoundTripsUnderACommaCulture()
 	{
 		Host.Reset();

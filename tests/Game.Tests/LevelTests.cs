@@ -76,6 +76,19 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TileLayerBuildsATwoCellSlopeInTheLastColumn()
+	{
+		Host.Reset();
+		TileLayer layer = Layer(
+			"......",
+			"......",
+			".....d");
+		layer.BuildMesh();
+		// The slope's quad and, off the grid, its triangle.
+		Assert.Equal(3 * 3, MeshOf("TileMesh_1_0", "Opaque").triangles.Length);
+	}
+
+	[Fact]
 	public void TileLayerGridEditsMoveTheCellsAndAnEmptyGridKeepsNoMesh()
 	{
 		Host.Reset();

@@ -146,6 +146,25 @@ public class RaceTests
 		Assert.Equal(Vector3.zero, c.transform.position);
 	}
 
+	[Fact]
+	public void HalfTimeIsRecordedAgainAfterARespawn()
+	{
+		Host.Reset();
+		Prefabs.Register();
+		GameLogic.useOpponent = false;
+		Character c = MakeCharacter();
+		Trigger<HalfTimeTrigger>(10);
+		Host.RunFrames(1);
+		c.velocity = new Vector3(0, 0, 20);
+		RunUntilZ(c, 15);
+		EventDispatcher.SendEvent("RespawnCharacter");
+		c.score = 300;
+		c.velocity = new Vector3(0, 0, 20);
+		RunUntilZ(c, 15);
+		Assert.True(c.recording.halfTimeFrame > 0);
+		Assert.Equal(300, c.recording.halfTimeScore);
+	}
+
 	// ---- 5.2: chase camera, replay cameras, culling
 
 	[Fact]
@@ -195,6 +214,21 @@ public class RaceTests
 
 		EventDispatcher.SendEvent("RespawnCharacter");
 		Assert.Equal(new Vector3(0, 2, -1), main.transform.position);
+	}
+
+	[Fact]
+	public void ChaseCameraBlendsFromTheCutsceneViewToItsStartFieldOfView()
+	{
+		Host.Reset();
+		Prefabs.Register();
+		GameObject main = new GameObject("Main Camera", typeof(Camera));
+		GameCamera gameCam = main.AddComponent<GameCamera>();
+		gameCam.skydome = new GameObject("Skydome").transform;
+		Character c = MakeCharacter();
+		Host.RunFrames(1);
+		gameCam.SetTarget(c);
+		Host.RunFrames(30);
+		Assert.InRange(main.camera.fieldOfView, 34.5f, 60);
 	}
 
 	// ---- 5.3: recording frames and saves per scene

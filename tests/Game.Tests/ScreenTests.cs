@@ -267,6 +267,25 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void FlashScoreShowsEachScoreThenHides()
+	{
+		Host.Reset();
+		Prefabs.Register();
+		ScoreFlash.FlashScore(1250);
+		GameObject score = ScoreFlash.Instance.transform.Find("Score_01").gameObject;
+		SpriteNumber number = score.transform.Find("TheScore/NUM_Score").GetComponent<SpriteNumber>();
+		Host.RunFrames(70);
+		Assert.Equal(1250, number.number);
+		Assert.False(score.active);
+		ScoreFlash.FlashScore(75.4f);
+		Host.RunFrames(2);
+		Assert.True(score.active);
+		Assert.Equal(75, number.number);
+		Host.RunFrames(70);
+		Assert.False(score.active);
+	}
+
+	[Fact]
 	public void AchievementsViewListsEachAchievementAndClosesOnItsButton()
 	{
 		Host.Reset();

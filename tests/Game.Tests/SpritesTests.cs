@@ -99,6 +99,26 @@ public class SpritesTests
 	}
 
 	[Fact]
+	public void SpriteStaticImageKeepsEachSpritesPictureAcrossUpdateMesh()
+	{
+		Host.Reset();
+		SpriteStaticImage ssi = new GameObject("Batch").AddComponent<SpriteStaticImage>();
+		SpriteSet set = Prefabs.SpriteSet();
+		ssi.spriteSet = set;
+		ssi.spriteCount = 3;
+		ssi.SetSprite(set.FindByID("button"), 0, 5);
+		ssi.SetSprite(set.FindByID("panel"), 1, 1);
+		ssi.SetSprite(set.FindByID("1"), 2, 3);
+		ssi.Apply();
+		Vector2[] uv = MeshOf(ssi).uv;
+		Vector3 corner = MeshOf(ssi).vertices[8];
+		ssi.sprites[0].position = new Vector2(100, 0);
+		ssi.UpdateMesh();
+		Assert.Equal(uv, MeshOf(ssi).uv);
+		Assert.Equal(corner + new Vector3(100, 0, 0), MeshOf(ssi).vertices[8]);
+	}
+
+	[Fact]
 	public void SplitImageBuildsTheNineSliceOfItsSize()
 	{
 		Host.Reset();
