@@ -55,6 +55,19 @@ public class AudioTests
 		return p;
 	}
 
+	/// <summary>A sync group: PlayIntroVocalEvent plays the player's "intro" animation.</summary>
+	static AudioEventsController.EventGroup IntroSyncGroup(AudioSyncPlayer __player)
+	{
+		AudioEventsController.EventGroup g = new AudioEventsController.EventGroup();
+		g.audioEvent = "PlayIntroVocalEvent";
+		g.toggleSyncPlayer = true;
+		g.syncPlayers = new AudioSyncPlayer[] { __player };
+		AudioEventsController.StringList names = new AudioEventsController.StringList();
+		names.Add("intro");
+		g.syncAnimations.Add(names);
+		return g;
+	}
+
 	[Fact]
 	public void MusicStateFadesToItsTrackAndMuteIsKept()
 	{
@@ -252,14 +265,7 @@ public class AudioTests
 		Scenes.Register();
 		SettingsLogic.Settings_sfx = true;
 		AudioSyncPlayer player = IntroPlayer(false);
-		AudioEventsController.EventGroup g = new AudioEventsController.EventGroup();
-		g.audioEvent = "PlayIntroVocalEvent";
-		g.toggleSyncPlayer = true;
-		g.syncPlayers = new AudioSyncPlayer[] { player };
-		AudioEventsController.StringList names = new AudioEventsController.StringList();
-		names.Add("intro");
-		g.syncAnimations.Add(names);
-		Events(g);
+		Events(IntroSyncGroup(player));
 		Host.RunFrames(20);
 		Assert.False(player.audio.isPlaying);
 
@@ -279,14 +285,8 @@ public class AudioTests
 		Scenes.Register();
 		SettingsLogic.Settings_sfx = true;
 		AudioSyncPlayer player = IntroPlayer(false);
-		AudioEventsController.EventGroup g = new AudioEventsController.EventGroup();
-		g.audioEvent = "PlayIntroVocalEvent";
+		AudioEventsController.EventGroup g = IntroSyncGroup(player);
 		g.queue = false;
-		g.toggleSyncPlayer = true;
-		g.syncPlayers = new AudioSyncPlayer[] { player };
-		AudioEventsController.StringList names = new AudioEventsController.StringList();
-		names.Add("intro");
-		g.syncAnimations.Add(names);
 		Events(g);
 		Host.RunFrames(20);
 		VoiceAudioManager.PlayVoice(Clip("Voice_SelectTrack"), false, false);

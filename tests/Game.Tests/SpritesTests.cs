@@ -74,17 +74,24 @@ public class SpritesTests
 		Assert.Equal(0.5f, MeshOf(image).colors[0].a);
 	}
 
-	[Fact]
-	public void SpriteStaticImageBuildsTransformedQuadsSortedByDepth()
+	/// <summary>A SpriteStaticImage of the menu's button, panel and "1" sprites at these depths.</summary>
+	static SpriteStaticImage Batch(int __buttonDepth, int __panelDepth, int __oneDepth)
 	{
-		Host.Reset();
 		SpriteStaticImage ssi = new GameObject("Batch").AddComponent<SpriteStaticImage>();
 		SpriteSet set = Prefabs.SpriteSet();
 		ssi.spriteSet = set;
 		ssi.spriteCount = 3;
-		ssi.SetSprite(set.FindByID("button"), 0, 2);
-		ssi.SetSprite(set.FindByID("panel"), 1, 0);
-		ssi.SetSprite(set.FindByID("1"), 2, 1);
+		ssi.SetSprite(set.FindByID("button"), 0, __buttonDepth);
+		ssi.SetSprite(set.FindByID("panel"), 1, __panelDepth);
+		ssi.SetSprite(set.FindByID("1"), 2, __oneDepth);
+		return ssi;
+	}
+
+	[Fact]
+	public void SpriteStaticImageBuildsTransformedQuadsSortedByDepth()
+	{
+		Host.Reset();
+		SpriteStaticImage ssi = Batch(2, 0, 1);
 		ssi.SetSpriteTransform(Matrix4x4.identity, new Vector2(100, 0), 0, 0);
 		ssi.SetSpriteTransform(Matrix4x4.identity, Vector2.zero, 90, 1);
 		ssi.SetSpriteTransform(Matrix4x4.TRS(new Vector3(0, 50, 0), Quaternion.identity, Vector3.one), Vector2.zero, 0, 2);
@@ -102,13 +109,7 @@ public class SpritesTests
 	public void SpriteStaticImageKeepsEachSpritesPictureAcrossUpdateMesh()
 	{
 		Host.Reset();
-		SpriteStaticImage ssi = new GameObject("Batch").AddComponent<SpriteStaticImage>();
-		SpriteSet set = Prefabs.SpriteSet();
-		ssi.spriteSet = set;
-		ssi.spriteCount = 3;
-		ssi.SetSprite(set.FindByID("button"), 0, 5);
-		ssi.SetSprite(set.FindByID("panel"), 1, 1);
-		ssi.SetSprite(set.FindByID("1"), 2, 3);
+		SpriteStaticImage ssi = Batch(5, 1, 3);
 		ssi.Apply();
 		Vector2[] uv = MeshOf(ssi).uv;
 		Vector3 corner = MeshOf(ssi).vertices[8];
