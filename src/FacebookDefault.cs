@@ -64,10 +64,9 @@ public class FacebookDefault : FacebookBase
 		AddUser(false, "100000000000009", "Demo Studio Page", "http://profile.ak.fbcdn.net/hprofile-ak-snc4/10009_100000000000009_9_"+__type+".jpg");
 		AddUser(false, "100000000000010", "Demo Friend Ten", "http://profile.ak.fbcdn.net/hprofile-ak-snc4/10010_100000000000010_10_"+__type+".jpg");
 		
+		#endif
+		
 		if(__handler != null)
 			__handler();
-
-		
-		#endif
 	}
 }

@@ -154,7 +154,7 @@ public static class GameService
                     EventDispatcher.SendEvent( "FacebookScoreRegistered", new KeyValuePair<string, int>( __report.id_facebook, __report.score ) );
                 }
  
-                ClearPending();
+                if( __report == __pending ) ClearPending(); // a pending report that failed again stays pending
             }
             else
             {

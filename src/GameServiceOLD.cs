@@ -127,7 +127,7 @@ public static class GameServiceOLD
                     EventDispatcher.SendEvent( "FacebookScoreRegistered", new KeyValuePair<string, int>( __report.id_facebook, __report.score ) );
                 }
  
-                ClearPending();
+                if( __report == __pending ) ClearPending(); // a pending report that failed again stays pending
             }
             else
             {

@@ -291,7 +291,7 @@ public class HighscoreListFB : MonoBehaviour {
 				}
 				else
 				{
-					_pageIndex = _totalPages;
+					_pageIndex = Mathf.Max(_totalPages, 1);
 				}
 				StartCoroutine(ShowList());
 				break;	

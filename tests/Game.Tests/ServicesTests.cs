@@ -78,11 +78,26 @@ public class ServicesTests
 		Assert.False(outcome);
 		Assert.Contains(":900:", PlayerPrefs.GetString("GameServicePending"));
 
+		GameService.ReportScore(1000, 65f, 3, false);	// the pending 900 fails at once, then the server is back
 		server = StartServer();
-		GameService.ReportScore(1000, 65f, 3, false);
+		Host.RunFrames(3);
+		Assert.Contains(":900:", PlayerPrefs.GetString("GameServicePending"));
+		GameService.ReportScore(950, 65f, 3, false);
 		Host.RunFrames(2);
 		server.Stop();
-		Assert.Equal(new[] { "900", "1000" }, server.scores.Select(s => s["score"]));
+		Assert.Equal(new[] { "1000", "900", "950" }, server.scores.Select(s => s["score"]));
+		Assert.Equal("", PlayerPrefs.GetString("GameServicePending"));
+
+		GameServiceOLD.ReportScore(3, 700, 80f, false);
+		Host.RunFrames(2);
+		GameServiceOLD.ReportScore(3, 750, 75f, false);
+		server = StartServer();
+		Host.RunFrames(3);
+		Assert.Contains(":700:", PlayerPrefs.GetString("GameServicePending"));
+		GameServiceOLD.ReportScore(3, 600, 90f, false);
+		Host.RunFrames(2);
+		server.Stop();
+		Assert.Equal(new[] { "750", "700", "600" }, server.scores.Select(s => s["score"]));
 		Assert.Equal("", PlayerPrefs.GetString("GameServicePending"));
 	}
 
