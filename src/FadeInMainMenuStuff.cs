@@ -101,7 +101,7 @@ public class FadeInMainMenuStuff : MonoBehaviour {
 		// Can only start one show at a time, obviously.
 		sendEventWhenDone = __sendEventWhenDone;
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	private IEnumerator ShowIt()
@@ -133,18 +133,21 @@ public class FadeInMainMenuStuff : MonoBehaviour {
 	public void Hide(OnCloseDelegate __closeHandler)
 	{
 		closeHandler = __closeHandler;
+		sendEventWhenDone = string.Empty;
 			
 		// Can only start one show at a time, obviously.
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	public void Hide(string __sendEventWhenDone)
 	{
 		// Can only start one show at a time, obviously.
 		sendEventWhenDone = __sendEventWhenDone;
+		closeHandler = null;
+		StopCoroutine("ShowIt");
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	

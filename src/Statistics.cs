@@ -33,7 +33,7 @@ public class Statistics : MonoBehaviour
 	}
 	
 	void OnDestroy()
-	{ _instance = null; }
+	{ _instance = null; Destroy(mesh); Destroy(mat); }
 	
 	void SetupMesh()
 	{

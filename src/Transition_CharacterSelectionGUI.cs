@@ -77,7 +77,7 @@ public class Transition_CharacterSelectionGUI : MonoBehaviour
 	{
 		sendEventWhenDone = __sendEventWhenDone;
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -116,15 +116,17 @@ public class Transition_CharacterSelectionGUI : MonoBehaviour
 	public void Hide(string __sendEventWhenDone)
 	{
 		sendEventWhenDone = __sendEventWhenDone;
+		StopCoroutine("ShowIt");
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()
 	{
 		frameAnimation.Play( "FrameOut" );
 		topLeft.Play( "Top_Left_Out" );
-		if(CharacterRecording.SaveExists(Application.loadedLevelName))
+		if(CharacterRecording.SaveExists(Application.loadedLevelName)
+			&& TrackData.GetTrackIndexBySceneName(Application.loadedLevelName) > 0)
 		{
 			replayButtonAnimation.Play( "Bottom_Right_Out" );
 		}

@@ -45,7 +45,7 @@ public class Transition_GameAchievements : MonoBehaviour
 	public void Show()
 	{
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -90,8 +90,9 @@ public class Transition_GameAchievements : MonoBehaviour
 	
 	public void Hide()
 	{
+		StopCoroutine("ShowIt");
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()

@@ -54,14 +54,14 @@ public class Transition_Replay : MonoBehaviour
 	public void Show()
 	{
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	public void Show(string __sendEventWhenDone)
 	{
 		sendEventWhenDone = __sendEventWhenDone;
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -76,7 +76,7 @@ public class Transition_Replay : MonoBehaviour
 	public void Hide()
 	{
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()

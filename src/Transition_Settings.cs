@@ -43,7 +43,7 @@ public class Transition_Settings : MonoBehaviour
 	public void Show()
 	{
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -66,8 +66,9 @@ public class Transition_Settings : MonoBehaviour
 	
 	public void Hide()
 	{
+		StopCoroutine("ShowIt");
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()

@@ -114,6 +114,7 @@ public class TutorialLogic : MonoBehaviour
         EventDispatcher.RemoveHandler("TutorialStep9", OnTutorialStep9);
         EventDispatcher.RemoveHandler("CharacterDeathEvent", OnCharacterDeath);
         EventDispatcher.RemoveHandler("CharacterRespawned", OnGameStarted);
+        EventDispatcher.RemoveHandler("InputBoost", OnInputBoost);
     }
 
     private bool isIPAD()
@@ -259,7 +260,7 @@ public class TutorialLogic : MonoBehaviour
         if (isIPAD())
         {
             arrow03_iPad.SetActiveRecursively(true);
-            arrow02.SetActiveRecursively(true);
+            arrow02_iPad.SetActiveRecursively(true);
         }
         else
         {
@@ -280,7 +281,7 @@ public class TutorialLogic : MonoBehaviour
         if (isIPAD())
         {
             arrow03_iPad.SetActiveRecursively(false);
-            arrow02.SetActiveRecursively(false);
+            arrow02_iPad.SetActiveRecursively(false);
         }
         else
         {

@@ -143,6 +143,7 @@ public class ScreenTests
 		menu.topPodAnim = Anim("TopPod");
 		menu.versionText = Part("Version").AddComponent<BitmapText>();
 		go.active = true;
+		menu.Show("Shown");
 		Host.RunFrames(60);
 		Assert.True(menu.logo.gameObject.active);
 		Assert.Equal(1f, menu.logo.color.a);
@@ -157,7 +158,20 @@ public class ScreenTests
 		Host.RunFrames(40);
 		Assert.False(go.active);
 		Assert.False(menu.playBtn.active || menu.logo.gameObject.active);
-		Assert.Equal(new[] { "CommandsFromUI:Play" }, heard.names);
+		Assert.Equal(new[] { "CommandsFromUI:Shown", "CommandsFromUI:Play" }, heard.names);
+
+		int closed = 0;
+		go.active = true;
+		menu.Show("Shown");
+		Host.RunFrames(60);
+		menu.Hide(__p => closed++);
+		Host.RunFrames(40);
+		go.active = true;
+		Host.RunFrames(30);
+		menu.Hide("Play");
+		Host.RunFrames(40);
+		Assert.Equal(1, closed);
+		Assert.Equal(new[] { "CommandsFromUI:Shown", "CommandsFromUI:Play", "CommandsFromUI:Shown", "CommandsFromUI:Play" }, heard.names);
 	}
 
 	[Fact]
