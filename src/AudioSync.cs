@@ -586,8 +586,8 @@ public class AudioSync : ScriptableObject {
 
 				if (spriteKeys != null) {
 					SpriteKey skey = new SpriteKey();
-					skey.frameGUID = items[0];
-					skey.time = float.Parse (items [1], CultureInfo.InvariantCulture);
+					skey.frameGUID = items.Length > 1 ? items[0] : string.Empty;
+					skey.time = float.Parse (items [items.Length - 1], CultureInfo.InvariantCulture);
 					spriteKeys.Add (skey);
 				} else if(transformKeys != null) {
 					TransformKey akey = new TransformKey();

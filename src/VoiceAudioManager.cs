@@ -92,6 +92,7 @@ public class VoiceAudioManager : MonoBehaviour
 			
 			if(audioClip == null) {
 				Debug.LogWarning("Clip is null", gameObject);
+				playing = false;
 				yield break;
 			}
 			

@@ -123,6 +123,11 @@ public class AudioTests
 		Scenes.Register();
 		string text = ((AudioSyncContainer)Resources.Load("Audio/Intro")).animationDesc.text;
 		Assert.Equal(text, AudioSync.LoadFromString(text).Serialize());
+		AudioSync blank = AudioSync.LoadFromString(text);
+		blank.timeLines[0].timeLines[0].timeLine[1].frameGUID = string.Empty;
+		AudioSync.SpriteKey key = AudioSync.LoadFromString(blank.Serialize()).timeLines[0].timeLines[0].timeLine[1];
+		Assert.Equal(string.Empty, key.frameGUID);
+		Assert.Equal(0.2f, key.time);
 
 		AudioSyncPlayer player = IntroPlayer(true);
 		Host.RunFrames(6);
