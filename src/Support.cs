@@ -318,26 +318,26 @@ public class Support
     /// </remarks>
     public static string QuaternionToString (Quaternion __quaternion)
     {
-        return string.Concat(__quaternion.x, " ", __quaternion.y, " ", __quaternion.z, " ", __quaternion.w);
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", __quaternion.x, __quaternion.y, __quaternion.z, __quaternion.w);
     }
 
     public static string QuaternionToString (Quaternion __quaternion, int __decimals)
     {
-        return __quaternion.x.ToString("F" + __decimals) + " " +
-                __quaternion.y.ToString("F" + __decimals) + " " +
-                __quaternion.z.ToString("F" + __decimals) + " " +
-                __quaternion.w.ToString("F" + __decimals);
+        return __quaternion.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+                __quaternion.y.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+                __quaternion.z.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+                __quaternion.w.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     public static string Vector2ToString (Vector2 __vector)
     {
-        return string.Concat(__vector.x, " ", __vector.y);
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1}", __vector.x, __vector.y);
     }
 
     public static string Vector2ToString (Vector2 __vector, int __decimals)
     {
-        return __vector.x.ToString("F" + __decimals) + " " +
-                __vector.y.ToString("F" + __decimals);
+        return __vector.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+                __vector.y.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -414,7 +414,7 @@ public class Support
     /// </remarks>
     public static string Vector3ToString(Vector3 __vector)
     {
-        return string.Concat(__vector.x, " ", __vector.y, " ", __vector.z);
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", __vector.x, __vector.y, __vector.z);
     }
 
     /// <summary>
@@ -423,9 +423,9 @@ public class Support
     /// </summary>
     public static string Vector3ToString(Vector3 __vector, int __decimals)
     {
-        return __vector.x.ToString("F" + __decimals) + " " +
-            __vector.y.ToString("F" + __decimals) + " " +
-            __vector.z.ToString("F" + __decimals);
+        return __vector.x.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+            __vector.y.ToString("F" + __decimals, CultureInfo.InvariantCulture) + " " +
+            __vector.z.ToString("F" + __decimals, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -510,8 +510,7 @@ public class Support
                 Vector3 position = __transforms[i].position + Vector3.up;
                 Ray ray = new Ray(position, Vector3.down);
                 RaycastHit hit;
-                Physics.Raycast(ray, out hit, 300.0f);
-                position.y = hit.point.y;
+                position.y = Physics.Raycast(ray, out hit, 300.0f) ? hit.point.y : __transforms[i].position.y;
                 __transforms[i].position = position;
             }
         }
@@ -593,7 +592,7 @@ public class Support
         }
 
         List<Vector3> ps = new List<Vector3>();
-        for (int i = 0; i < __controlPoints.Length - 4; i += 3)
+        for (int i = 0; i <= __controlPoints.Length - 4; i += 3)
         {
             Vector3 p1 = __controlPoints[i];
             Vector3 p2 = __controlPoints[i + 1];
@@ -975,7 +974,7 @@ public class Support
         {
             return false;
         }
-        if (s < 0 || s > 1)
+        if (s < 0 || s > 1 || float.IsNaN(s))
         {
             return false;
         }

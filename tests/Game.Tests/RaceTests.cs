@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -334,6 +335,42 @@ public class RaceTests
 		Application.LoadLevel("Intro");
 		Host.RunFrames(5);
 		Assert.Equal("Next", Application.loadedLevelName);
+	}
+
+	// ---- track helpers (Support): curves, placing on the ground, segment crossings, vectors as text
+
+	[Fact]
+	public void TrackHelpersBuildCurvesGroundTransformsCrossSegmentsAndRoundTripVectors()
+	{
+		Host.Reset();
+		Vector3[] points = new Vector3[7];
+		for (int i = 0; i < 7; i++) points[i] = new Vector3(i, i % 2, 0);
+		Vector3[] one = Support.BuildBezier(new[] { points[0], points[1], points[2], points[3] }), two = Support.BuildBezier(points);
+		Assert.NotEmpty(one);
+		Assert.True(Vector3.Distance(points[6], two[two.Length - 1]) < 0.01f);
+
+		new GameObject("Ground", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+		Transform on = new GameObject("On").transform, off = new GameObject("Off").transform;
+		on.position = new Vector3(0, 2, 0);
+		off.position = new Vector3(20, 2, 0);
+		Support.RelaxXZ(new[] { on, off }, 1, 1);
+		Assert.Equal(0.5f, on.position.y);
+		Assert.Equal(2f, off.position.y);
+
+		Assert.False(Support.LineIntersection(Vector2.zero, Vector2.right, new Vector2(2, 0), new Vector2(3, 0)));
+
+		CultureInfo was = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			Vector3 v = new Vector3(1.5f, -2.25f, 3);
+			Quaternion q = new Quaternion(0.5f, -0.5f, 0.5f, 0.5f);
+			Assert.Equal(v, Support.StringToVector3(Support.Vector3ToString(v)));
+			Assert.Equal(v, Support.StringToVector3(Support.Vector3ToString(v, 2)));
+			Assert.Equal(q, Support.StringToQuaternion(Support.QuaternionToString(q)));
+		}
+		finally { CultureInfo.CurrentCulture = was; }
 	}
 
 	// ---- the rules the jobs rest on
