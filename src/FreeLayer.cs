@@ -9,6 +9,7 @@ public class FreeLayer : MonoBehaviour
     public SpriteSet spriteSet = null;
     public QualityLevel minQualityLevel = QualityLevel.Simple;
     private Rect _cameraSafeArea;
+    private Material _renderQueueMaterial;
 
     [SerializeField]
     private List<GameObject> __sprites = new List<GameObject>();
@@ -219,11 +220,11 @@ public class FreeLayer : MonoBehaviour
             // allow selection of next sprite in the list
             if( localSamplePos.x >= 0.0f && localSamplePos.x <= 1.0f && localSamplePos.y >= 0.0f && localSamplePos.y <= 1.0f )
             {
-                if( __currentIndex != i )
+                if( __currentIndex < i )
                 {
                     return i;
                 }
-                else
+                else if( index == -1 )
                 {
                     index = i;
                 }
@@ -362,6 +363,8 @@ public class FreeLayer : MonoBehaviour
             if( __sprites[ i ] == null || __sprites[ i ].transform.childCount == 0 )
             {
                 Debug.LogWarning( "Sprite deleted outside FreeLayer editor" );
+                if( __sprites[ i ] != null )
+                    DestroyImmediate( __sprites[ i ] );
                 __sprites.RemoveAt( i );
                 i--;
             }
@@ -478,7 +481,10 @@ public class FreeLayer : MonoBehaviour
 
     public void SetRenderQueue( int queue )
     {
-        Material mat = Instantiate( spriteSet.translucentMaterial ) as Material;
+        if( _renderQueueMaterial != null )
+            Destroy( _renderQueueMaterial );
+
+        Material mat = _renderQueueMaterial = Instantiate( spriteSet.translucentMaterial ) as Material;
 
         mat.renderQueue += queue;
 

@@ -115,11 +115,7 @@ public class Player : MonoBehaviour
 		{
 			if(_grounded || Time.time < _didLand + _groundedTimeout && _didLand > _didJump)
 			{
-				if(_grounded)
-				{
-					_didLand = Time.time;
-				}
-				
+				_didLand = -10;
 				_didJump = 0;
 				_velocity.y = jumpVelocity;
 				_doubleJumpWindow = doubleJumpWindow;
@@ -139,6 +135,7 @@ public class Player : MonoBehaviour
 		//actual application of double jump logic, and sanitization of double jump state when on ground
 		if(_grounded)
 		{
+			_didLand = Time.time;
 			_doubleJumpWindow = 0;
 			_inDoubleJump = false;
 		}

@@ -169,6 +169,7 @@ public partial class TileLayer : MonoBehaviour
   int _fillMapWidth;
   int _fillMapHeight;
   bool _didShowError;
+  Material _renderQueueMaterial;
   
   public int fillScale
   {
@@ -1995,7 +1996,7 @@ public partial class TileLayer : MonoBehaviour
       }
     }
     
-    for (int j = __y; j < __y + __rows; j++)
+    for (int j = Mathf.Max(__y, 0); j < __y + __rows; j++)
     {
       for (int i = 0; i < _gridWidth; i++)
       {
@@ -2195,7 +2196,10 @@ public partial class TileLayer : MonoBehaviour
   
   public void SetRenderQueue(int queue)
   {
-    Material __material = Instantiate(_tile.translucentMaterial) as Material;
+    if (_renderQueueMaterial != null)
+      Destroy(_renderQueueMaterial);
+    
+    Material __material = _renderQueueMaterial = Instantiate(_tile.translucentMaterial) as Material;
     __material.renderQueue += queue;
     if (_batches != null)
     {

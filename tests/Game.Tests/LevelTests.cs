@@ -107,6 +107,9 @@ public class LevelTests
 		layer.InsertRows(1, 1);
 		Assert.Equal(new Vector2(4, 4), layer.GridSize);
 		Assert.Equal(TileLayer.FillType.SLOPE_DOWN, At(layer, 2, 2));
+		layer.InsertRows(-1, 1);
+		Assert.Equal(TileLayer.FillType.SLOPE_DOWN, At(layer, 2, 3));
+		layer.DeleteRow(0);
 		layer.DeleteColumn(0);
 		Assert.Equal(TileLayer.FillType.SLOPE_DOWN, At(layer, 1, 2));
 		Assert.Equal(1 + 2 * 3, layer.GetCells()[2 + 2 * 3].extended);
@@ -165,6 +168,11 @@ public class LevelTests
 		int last = layer.DuplicateSprite(tree, Direction.Right, true);
 		Assert.Equal(6, layer.GetSpriteCount());
 		Assert.True(layer.GetSpritePosition(last).x > 4);
+		// Clicks on a spot under three sprites go through each of them in turn.
+		layer.MoveSpriteAbsolute(above, new Vector2(2, 1));
+		layer.MoveSpriteAbsolute(2, new Vector2(2, 1));
+		Assert.Equal(2, layer.SelectSprite(new Vector2(2.1f, 1.1f), above));
+		Assert.Equal(tree, layer.SelectSprite(new Vector2(2.1f, 1.1f), 2));
 
 		FreeLayerCopy copy = layer.CreateCopy();
 		layer.DeleteSprites(new List<int> { 2, 3, 4, 5 });
