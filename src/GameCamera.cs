@@ -208,7 +208,7 @@ public class GameCamera : MonoBehaviour
 				float angle = Vector3.Angle(Vector3.up, up);
 				Vector3 axis = Vector3.Cross(Vector3.up, up);
 
-				float direction = Vector3.Dot(axis.normalized, p2.normalized);
+				float direction = Vector3.Dot(axis.normalized, lookAtDirection.normalized);
 				float factor2 = Mathf.InverseLerp(0.0f, MAX_FOV, angle);
 				float angleOffset = factor2*direction*MAX_TILT_ANGLE;
 

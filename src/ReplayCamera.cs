@@ -68,7 +68,8 @@ public class ReplayCamera : MonoBehaviour
         _camLocalPos = _cam.transform.localPosition;
         _camLocalRot = _cam.transform.localRotation;
 
-        _cam.backgroundColor = Camera.main.backgroundColor; 
+        if (Camera.main != null)
+            _cam.backgroundColor = Camera.main.backgroundColor; 
 
         CullingVolumeManager volumeManager = Support.FindObjectOfType<CullingVolumeManager>();
         if (volumeManager != null)
@@ -105,7 +106,7 @@ public class ReplayCamera : MonoBehaviour
     {
         foreach(ReplayCamera cam in cameraList)
         {
-            if (cam != _cam)
+            if (cam != this)
                 cam.ShutOff();
         }
 
@@ -143,7 +144,7 @@ public class ReplayCamera : MonoBehaviour
                     {
                         float tanRef = Mathf.Max(0.1f, followPlayerZoomHeightFromCenter);
                         float refAngle = Mathf.Atan2(tanRef, distance);
-                        float refFOV = Mathf.Rad2Deg * refAngle;
+                        float refFOV = 2.0f * Mathf.Rad2Deg * refAngle;
                         _cam.camera.fieldOfView = refFOV;
                     }
                 }

@@ -214,6 +214,12 @@ public class RaceTests
 
 		EventDispatcher.SendEvent("RespawnCharacter");
 		Assert.Equal(new Vector3(0, 2, -1), main.transform.position);
+
+		c.transform.position = new Vector3(0, 0, -20);
+		c.transform.rotation = Quaternion.Euler(0, 0, -30);	// banked: its up leans right
+		gameCam.SnapToTarget();
+		Host.RunFrames(1);
+		Assert.True(main.transform.right.y < -0.05f);	// the camera rolls with it, away from the origin too
 	}
 
 	[Fact]
