@@ -81,7 +81,7 @@ public class Transition_GameOver : MonoBehaviour
 	{
 		sendEventWhenDone = __sendEventWhenDone;
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -136,7 +136,7 @@ public class Transition_GameOver : MonoBehaviour
 	{
 		sendEventWhenDone = __sendEventWhenDone;
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()

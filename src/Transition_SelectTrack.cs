@@ -58,7 +58,7 @@ public class Transition_SelectTrack : MonoBehaviour
 	public void Show()
 	{
 		StopCoroutine("ShowIt");
-		StartCoroutine(ShowIt());
+		StartCoroutine("ShowIt");
 	}
 	
 	IEnumerator ShowIt()
@@ -100,7 +100,7 @@ public class Transition_SelectTrack : MonoBehaviour
 	public void Hide()
 	{
 		StopCoroutine("HideIt");
-		StartCoroutine(HideIt());
+		StartCoroutine("HideIt");
 	}
 	
 	IEnumerator HideIt()
