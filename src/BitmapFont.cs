@@ -189,10 +189,11 @@ public class BitmapFont : ScriptableObject
                     // If the first attribute for a line is "char" then all subsequent attributes describes its properties
                     case "id":
                         int charIndex;
-                        if(int.TryParse(val, out charIndex))
+                        // Text is drawn as Latin bytes, so a glyph past the table (or a bad id) is skipped
+                        if(int.TryParse(val, out charIndex) && charIndex >= 0 && charIndex < characters.Length)
                             character = characters[charIndex];
                         else
-                            break;
+                            return;
                         
                         break;
                         

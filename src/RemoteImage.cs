@@ -10,6 +10,7 @@ public class RemoteImage : MonoBehaviour
 	//------------------------------------------------
 	
 	Mesh __mesh;
+	Material __material;
 	Vector3[] __vertices = new Vector3[4];
 	public float defaultWidth = 50.0f;
 	public float defaultHeight = 50.0f;
@@ -29,7 +30,8 @@ public class RemoteImage : MonoBehaviour
 			if(string.IsNullOrEmpty(__request.error))
 			{
 				var __tex = __request.texture;
-				renderer.material.mainTexture = __tex;
+				__material = renderer.material;
+				__material.mainTexture = __tex;
 
 				__vertices[0] = new Vector3(0.0f,			0.0f, 0);
 				__vertices[1] = new Vector3(0.0f,			defaultHeight, 0);
@@ -41,6 +43,18 @@ public class RemoteImage : MonoBehaviour
 			}
 			else
 				Debug.LogWarning("Failed to load image: " + pictureURL + " Error: " + __request.error);
+			__request.Dispose();
+		}
+	}
+	
+	void OnDestroy()
+	{
+		if(__mesh != null)
+			Destroy(__mesh);
+		if(__material != null)
+		{
+			Destroy(__material.mainTexture);
+			Destroy(__material);
 		}
 	}
 	

@@ -238,6 +238,7 @@ public class SplitImage : SpriteSetMaterial
       {
         _mesh = new Mesh();
         _mesh.name = "Mesh0";
+        _mf = null;     // a new mesh goes on the filter below
       }
 
 			int count = 16;

@@ -107,7 +107,12 @@ public class SpriteCamera : MonoBehaviour {
 
 	protected	void	Update() {
 		if (updateEachFrame) {
-			UpdateProjection(Screen.width, Screen.height);
+			int	screenWidth = Screen.width;
+			int	screenHeight = Screen.height;
+
+			PlayerInfo.screenToVirtual(ref screenWidth, ref screenHeight);
+
+			UpdateProjection(screenWidth, screenHeight);
 		}
 	}
 

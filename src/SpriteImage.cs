@@ -396,9 +396,10 @@ public class SpriteImage : SpriteSetMaterial {
 							_spriteRect.yMax = y1 + yoffset;
 						}
 
-						// Only the far edges and the offsets are halved; x0 and y0 keep the
-						// unscaled padding.
+						// Both edges, padding included, and the offsets are halved.
 						if( downScaleLowRes && spriteSet.isLowResMode ) {
+							x0 *= 0.5f;
+							y0 *= 0.5f;
 							x1 *= 0.5f;
 							y1 *= 0.5f;
 							yoffset *= 0.5f;
@@ -486,9 +487,9 @@ public class SpriteImage : SpriteSetMaterial {
 	}
 	
 	protected void Update() {
-		float extra = 0;
+		float extra = Time.deltaTime;
 		// Any overshoot past zero is carried into the animation as extra time. For example, with
-		// 0.01 s of pause left and a delta of 0.016, 0.006 s still advances the frames.
+		// 0.01 s of pause left and a delta of 0.016, only 0.006 s advances the frames.
 		if( paused > 0 ) {
 			paused -= Time.deltaTime;
 			if( paused <= 0 ) {
@@ -500,7 +501,6 @@ public class SpriteImage : SpriteSetMaterial {
 		if( _currentAnimation >= 0 && _currentAnimation < animations.Count ) {
 			Animation anim = animations[_currentAnimation];
 			anim.time += extra * anim.speed;
-			anim.time += Time.deltaTime * anim.speed;
 			int lastFrame = anim.currentFrame;
 			// The frame is the floor of the accumulated time; Repeat leaves it unbounded and
 			// relies on the modulo in UpdateMesh.

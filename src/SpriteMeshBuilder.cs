@@ -96,7 +96,7 @@ public class SpriteMeshBuilder
 			{
 				Split();
 			}
-			else if (average > ALPHA_ON)
+			else if (average >= ALPHA_ON)
 			{				
 				float minAlpha = float.MaxValue;
 				for (int y = top; y <= bottom; y++)

@@ -378,8 +378,8 @@ public class SpriteNumber : SpriteSetMaterial
 			}
 			else if (memberInfo.MemberType == MemberTypes.Method)
 			{
-				MethodInfo method = type.GetMethod(__member);
-				if (method.ReturnType != typeof(int))
+				MethodInfo method = (MethodInfo)memberInfo;
+				if (method.ReturnType != typeof(int) || method.GetParameters().Length != 0)
 				{
 					continue;
 				}
@@ -445,8 +445,8 @@ public class SpriteNumber : SpriteSetMaterial
 			}
 			else if (memberInfo.MemberType == MemberTypes.Method)
 			{
-				MethodInfo method = component.GetType().GetMethod(__member);
-				if (method.ReturnType != typeof(int))
+				MethodInfo method = (MethodInfo)memberInfo;
+				if (method.ReturnType != typeof(int) || method.GetParameters().Length != 0)
 				{
 					continue;
 				}
@@ -564,7 +564,9 @@ public class SpriteNumber : SpriteSetMaterial
 						": ",
 						this.guids[k]
 					}));
-					// Stops at the first GUID missing from the sprite set; later slots stay null.
+					// Stops at the first GUID missing from the sprite set and drops the templates, so
+					// UpdateMesh draws nothing.
+					this._numbers = null;
 					break;
 				}
 				this._numbers[k] = number;

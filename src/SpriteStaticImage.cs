@@ -438,10 +438,12 @@ public class SpriteStaticImage : SpriteSetMaterial
 		float minY = __spr.padding.y;
 		float maxY = minY + __spr.pixelSize.y;
 		
-		// Only the far edges and the offsets are halved; the padding-based near edges are kept.
-		// With padding 2 and width 30, maxX goes from 32 to 16.
+		// Both edges, padding included, and the offsets are halved. With padding 2 and width 30,
+		// minX goes from 2 to 1 and maxX from 32 to 16.
 		if (downScaleLowRes && spriteSet.isLowResMode)
 		{
+			minX *= 0.5f;
+			minY *= 0.5f;
 			maxX *= 0.5f;
 			maxY *= 0.5f;
 			vOffset *= 0.5f;
@@ -516,11 +518,11 @@ public class SpriteStaticImage : SpriteSetMaterial
 	/// </summary>
 	public void Apply ()
 	{
-		UpdateMeshData();
 		if (_mesh == null)
 		{
 			Setup(false);
 		}
+		UpdateMeshData();
 		_mesh.vertices = _vertices;
 		_mesh.uv = _uvs;
 		_mesh.RecalculateBounds();

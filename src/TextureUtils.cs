@@ -94,6 +94,8 @@ public class TextureUtils
 		else
 		{
 			scaledColors = originalColors;
+			scaledW = originalW;
+			scaledH = originalH;
 		}
 		
 		Texture2D texture1 = new Texture2D(scaledW, scaledH);

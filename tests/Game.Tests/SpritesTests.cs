@@ -72,6 +72,21 @@ public class SpritesTests
 		Assert.Equal(UV(30, 16), MeshOf(image).uv[2]);
 		image.color = new Color(1, 1, 1, 0.5f);
 		Assert.Equal(0.5f, MeshOf(image).colors[0].a);
+
+		PlayerInfo.playerType = PlayerInfo.PlayerType.iPhone;
+		SpriteImage low = Make<SpriteImage>("Low", i => { i.spriteSet = PaddedLowRes(); i.downScaleLowRes = true; });
+		PlayerInfo.playerType = PlayerInfo.PlayerType.iPhoneRetina;
+		Assert.Equal(new Vector3(4, 2, 0), MeshOf(low).vertices[0]);
+		Assert.Equal(new Vector3(36, 18, 0), MeshOf(low).vertices[2]);
+	}
+
+	/// <summary>The menu sprites for a low-res player, "button" (64x32) padded by 8, 4.</summary>
+	static SpriteSet PaddedLowRes()
+	{
+		SpriteSet set = Prefabs.SpriteSet();
+		set.lowResPlayers = 1;
+		set.FindByID("button").padding = new Vector2(8, 4);
+		return set;
 	}
 
 	/// <summary>A SpriteStaticImage of the menu's button, panel and "1" sprites at these depths.</summary>
@@ -103,6 +118,17 @@ public class SpritesTests
 		Assert.Equal(new Vector3(164, 32, 0), m.vertices[10]);
 		Assert.Equal(UV(64, 128), m.uv[10]);
 		Assert.Equal(new[] { 8, 9, 10, 10, 11, 8 }, m.triangles[12..18]);
+
+		PlayerInfo.playerType = PlayerInfo.PlayerType.iPhone;
+		SpriteStaticImage low = new GameObject("Low").AddComponent<SpriteStaticImage>();
+		low.spriteSet = PaddedLowRes();
+		low.downScaleLowRes = true;
+		low.spriteCount = 1;
+		low.SetSprite(low.spriteSet.FindByID("button"), 0, 0);
+		low.Apply();
+		PlayerInfo.playerType = PlayerInfo.PlayerType.iPhoneRetina;
+		Assert.Equal(new Vector3(4, 2, 0), MeshOf(low).vertices[0]);
+		Assert.Equal(new Vector3(36, 18, 0), MeshOf(low).vertices[2]);
 	}
 
 	[Fact]
@@ -190,6 +216,11 @@ public class SpritesTests
 		Assert.Equal(UV(30, 16), w.uv[2]);
 		Assert.Equal(UV(50, 16), w.uv[6]);
 		Assert.Equal(new Vector3(-20, 0, 0), w.vertices[4]);
+
+		digits[7] = "menu.none";
+		SpriteNumber gap = Make<SpriteNumber>("Gap", n => { n.spriteSet = Prefabs.SpriteSet(); n.guids = digits; });
+		gap.number = 17;
+		Assert.Equal(Vector3.zero, MeshOf(gap).vertices[2]);
 	}
 
 	[Fact]
@@ -238,6 +269,12 @@ public class SpritesTests
 		Assert.Equal(16, u.vertices.Length);
 		Assert.Equal(new Vector3(13, -5, 0), u.vertices[5]);
 		Assert.Equal(Vector3.zero, u.vertices[8]);
+
+		BitmapFont wide = ScriptableObject.CreateInstance<BitmapFont>();
+		wide.BuildCharacters("common lineHeight=10\nchar id=8364 x=0 y=0 width=4 height=4 xoffset=0 yoffset=0 xadvance=5\nchar id=65 x=8 y=0 width=4 height=4 xoffset=0 yoffset=0 xadvance=5", new Texture2D(16, 16));
+		text.font = wide;
+		text.text = "AA";
+		Assert.Equal(5, MeshOf(text).vertices[4].x);
 	}
 
 	[Fact]
@@ -322,6 +359,13 @@ public class SpritesTests
 		Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), topRight.localScale);
 		Assert.Equal(new Vector3(240, 160, 10), middle.localPosition);
 		Assert.Equal(new Vector3(120, 80, 0), between.position);
+
+		Host.Reset();
+		Screen.SetSize(2048, 1536);
+		sc = AnchoredCamera(out topRight, out middle, out between);
+		sc.updateEachFrame = true;
+		Host.RunFrames(1);
+		Assert.Equal(new Vector3(2048, 1536, 10), sc.camera.WorldToScreenPoint(topRight.position));
 	}
 
 	[Fact]
@@ -411,6 +455,11 @@ public class SpritesTests
 		pair.wrapMode = TextureWrapMode.Clamp;
 		Color purple = Color.Lerp(Color.red, Color.blue, 0.5f);
 		Assert.Equal(new[] { Color.red, purple, Color.blue, Color.blue }, TextureUtils.CreateScaledCopy(pair, 2).GetPixels(0, 0, 4, 1));
+		Texture2D wide = Filled(1000, 2, Color.red);
+		wide.SetPixel(999, 1, Color.blue);
+		Texture2D same = TextureUtils.CreateScaledCopy(wide, 0.9995f);
+		Assert.Equal(1000, same.width);
+		Assert.Equal(Color.blue, same.GetPixel(999, 1));
 	}
 
 	[Fact]
