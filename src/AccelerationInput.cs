@@ -34,8 +34,17 @@ public class AccelerationInput
 				lastOrientation = Input.deviceOrientation;
 			}
 		
+			// Landscape left turns the device's top to the left, landscape right to the right.
+			if( lastOrientation == DeviceOrientation.LandscapeRight )
+			{
+				ret.x =  acc.y;
+				ret.y = -acc.x;
+			}
+			else
+			{
 				ret.x = -acc.y;
 				ret.y =  acc.x;
+			}
 				ret.z =  acc.z;
 			
 			return ret;

@@ -74,6 +74,7 @@ public class Camera_SlideToPlay : MonoBehaviour {
 			return false;
 		}
 		
+		if(_inputIndex != data.index) return false;
 		
 		// Input end
 		if(__event == InputEvent.Hold)

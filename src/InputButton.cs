@@ -188,7 +188,7 @@ public class InputButton : MonoBehaviour
 				PropertyInfo p = t.GetProperty(__member);
 						
 					MethodInfo mi = p.GetSetMethod();
-					ParameterInfo[] pi = mi.GetParameters();
+					ParameterInfo[] pi = mi != null ? mi.GetParameters() : new ParameterInfo[0];
 					if (pi.Length != 1)
 						continue;
 						
@@ -208,6 +208,8 @@ public class InputButton : MonoBehaviour
 			{
 				// The empty Type array selects the parameterless overload.
 				MethodInfo mi = t.GetMethod(__member, new Type[0]);
+				if (mi == null)
+					continue;
 				
 				_functionHandler = (FunctionDelegate)Delegate.CreateDelegate(typeof(FunctionDelegate), null, mi);
 			}
@@ -253,7 +255,7 @@ public class InputButton : MonoBehaviour
 				PropertyInfo p = script.GetType().GetProperty(__member);
 				
 				MethodInfo mi = p.GetSetMethod();
-				ParameterInfo[] pi = mi.GetParameters();
+				ParameterInfo[] pi = mi != null ? mi.GetParameters() : new ParameterInfo[0];
 				if (pi.Length != 1)
 					continue;
 				
@@ -269,6 +271,8 @@ public class InputButton : MonoBehaviour
 			else if (m.MemberType == MemberTypes.Method)
 			{
 				MethodInfo mi = script.GetType().GetMethod(__member, new Type[0]);
+				if (mi == null)
+					continue;
 				
 				_functionHandler = (FunctionDelegate)Delegate.CreateDelegate(typeof(FunctionDelegate), script, mi);
 			}
@@ -412,8 +416,8 @@ public class InputButton : MonoBehaviour
 
 	/// <summary>
 	/// While down, only a Hold inside that has not dragged past the threshold keeps the button
-	/// down. An Up inside releases and fires, while an Up outside, a Hold outside or a drag
-	/// releases with cancel set.
+	/// down. An Up inside releases and fires, while an Up outside, a Hold outside, a drag or a
+	/// second touch's Down releases with cancel set.
 	/// </summary>
 	bool HandleOneShotButton(InputEvent __event, Vector2 __pos)
 	{
@@ -444,6 +448,8 @@ public class InputButton : MonoBehaviour
 				if ( !IsInsideButton(__pos) )
 					cancel = true;
 			}
+			else
+				cancel = true; // another touch came down
     }
 		else if (__event == InputEvent.Down && IsInsideButton(__pos))
 		{
@@ -594,6 +600,9 @@ public class InputButton : MonoBehaviour
 	
 	bool IsInsideButton(Vector2 __coord)
 	{
+		if (__cam == null)
+			return false;
+		
 		// Bounds are recomputed at most once per InputController frame.
 		if (_boundsFrame != InputController.Instance.frame)
 		{

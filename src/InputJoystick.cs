@@ -152,6 +152,10 @@ public class InputJoystick : MonoBehaviour {
 						
 						local_center.z = background.transform.localPosition.z;
 						background.transform.localPosition = local_center;
+					} else {
+						// Kept in place: the area is ±distance around the background's screen position.
+						_centerPos = __cam.WorldToScreenPoint(background.transform.position);
+						_joystickArea = CalculateArea(_centerPos);
 					}
 				} else {
 					// Without moving, the whole button rectangle is the area and its middle is the
@@ -243,6 +247,9 @@ public class InputJoystick : MonoBehaviour {
 	}
 		
 	private bool IsInsideButton(Vector2 __coord) { 
+		if (__cam == null) {
+			return false;
+		}
 		// Projects the four corners of the offset/size rectangle, so rotation and scale are taken
 		// into account, and keeps their axis-aligned screen bounding box. This is rebuilt at most
 		// once per InputController frame.

@@ -60,6 +60,9 @@ public class InputSink : MonoBehaviour {
 	}
 	
 	bool IsInsideButton(Vector2 __coord) { 
+		if (__cam == null) {
+			return false;
+		}
 		// Bounds are rebuilt only when InputController's frame changes and are reused within a
 		// frame.
 		if ( _boundsFrame != InputController.Instance.frame ) {		

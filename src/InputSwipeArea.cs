@@ -144,6 +144,9 @@ public class InputSwipeArea : MonoBehaviour {
 	}
 			
 	private bool IsInsideButton(Vector2 __coord) { 
+		if (__cam == null) {
+			return false;
+		}
 		// Projects the rectangle's four corners and keeps their screen bounding box, rebuilding it
 		// at most once per InputController frame.
 		if ( _boundsFrame != InputController.Instance.frame ) {		

@@ -88,9 +88,9 @@ public class RPInput : MonoBehaviour
             _grayscaleMaterial = new Material(__rgb2Grayscale);
         }
 
+        Socket s = null;
         try
         {
-            Socket s = null;
             s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPEndPoint ep = new IPEndPoint(IPAddress.Any, PORT);
 
@@ -105,6 +105,7 @@ public class RPInput : MonoBehaviour
         catch (System.Exception e)
         {
             Debug.Log("Failed to set up socket: " + e);
+            if (s != null) s.Close();
         }
 
 
@@ -326,6 +327,7 @@ public class RPInput : MonoBehaviour
                     else
                     {
                         Debug.LogError("Unknown message type received in RPInput: " + messageHeader);
+                        readOffset = processBufferOffset; // Its length is unknown: drop what was received
                         break;
                     }
                 }
@@ -391,8 +393,12 @@ public class RPInput : MonoBehaviour
 	
 	IEnumerator ScreenShot()
 	{
-		if (_backBufferCopy == null)
+		if (_backBufferCopy == null || _backBufferCopy.width != Screen.width || _backBufferCopy.height != Screen.height)
 		{
+			if (_backBufferCopy != null)
+			{
+				Destroy(_backBufferCopy);
+			}
 			_backBufferCopy = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		}
 

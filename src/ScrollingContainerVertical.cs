@@ -46,6 +46,8 @@ public class ScrollingContainerVertical : MonoBehaviour
 		int svh = Screen.height;
 		
 		PlayerInfo.screenToVirtual(ref svw, ref svh);
+		// The screen's height in the container's units (doubled under a low-res camera, as the input is).
+		_scaledTotalHeight = __cam.isLowRes ? svh * 2 : svh;
 		
 		UpdateMaxDisplacement();
 		

@@ -192,9 +192,9 @@ public class SpriteButton : SpriteSetMaterial {
 			MemberInfo	mi = members[i];
 			if (mi.MemberType == MemberTypes.Property) {
 				// Property
-				PropertyInfo	pi = scriptType.GetProperty(__member);
-				MethodInfo	pMethodInfo = pi.GetSetMethod();
-				ParameterInfo[]	parms = pMethodInfo.GetParameters();
+				PropertyInfo	pi = scriptType.GetProperty(__member, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+				MethodInfo	pMethodInfo = pi.GetSetMethod(true);
+				ParameterInfo[]	parms = pMethodInfo != null ? pMethodInfo.GetParameters() : new ParameterInfo[0];
 				if (parms.Length != 1) {
 					continue;
 				} else {
@@ -204,13 +204,14 @@ public class SpriteButton : SpriteSetMaterial {
 				}
 
 				_propertyHandler = (BoolPropertyDelegate)Delegate.CreateDelegate(typeof(BoolPropertyDelegate), null, pMethodInfo);
-				pMethodInfo = pi.GetGetMethod();
+				pMethodInfo = pi.GetGetMethod(true);
 				if (pMethodInfo != null) {
 					_down = (bool)pMethodInfo.Invoke(null, null);
 				}
 			}
 			else if (mi.MemberType == MemberTypes.Method) {
-				MethodInfo	methodInfo = scriptType.GetMethod(__member, new Type[]{});
+				MethodInfo	methodInfo = scriptType.GetMethod(__member, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, new Type[]{}, null);
+				if (methodInfo == null) continue;
 				_functionHandler = (FunctionDelegate)Delegate.CreateDelegate(typeof(FunctionDelegate), null, methodInfo);
 			}
 		}
@@ -251,7 +252,7 @@ public class SpriteButton : SpriteSetMaterial {
 				// Property
 				PropertyInfo	pi = com.GetType().GetProperty(__member);
 				MethodInfo	pMethodInfo = pi.GetSetMethod();
-				ParameterInfo[]	parms = pMethodInfo.GetParameters();
+				ParameterInfo[]	parms = pMethodInfo != null ? pMethodInfo.GetParameters() : new ParameterInfo[0];
 				if (parms.Length != 1) {
 					continue;
 				} else {
@@ -268,6 +269,7 @@ public class SpriteButton : SpriteSetMaterial {
 			}
 			else if (mi.MemberType == MemberTypes.Method) {
 				MethodInfo	methodInfo = com.GetType().GetMethod(__member, new Type[]{});
+				if (methodInfo == null) continue;
 				_functionHandler = (FunctionDelegate)Delegate.CreateDelegate(typeof(FunctionDelegate), com, methodInfo);
 			}
 		}
@@ -481,6 +483,8 @@ public class SpriteButton : SpriteSetMaterial {
 				} else {
 					tentative = true;
 				}
+			} else if (__event == InputEvent.Down) {
+				tentative = true; // another touch came down
 			}
 		} else {
 			if (__event == InputEvent.Down) {
@@ -581,6 +585,7 @@ public class SpriteButton : SpriteSetMaterial {
 	private	FunctionDelegate		_functionHandler;
 
 	private	bool	IsInsideButton(Vector2 __coord) {
+		if (__cam == null) return false;
 		if (_boundsFrame != InputController.Instance.frame) {
 			Vector3	topLeft = transform.TransformPoint(_offset);
 			Vector3 topRight = transform.TransformPoint(_offset + Vector2.right*_size.x);

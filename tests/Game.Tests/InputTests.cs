@@ -122,6 +122,21 @@ public class InputTests
 	}
 
 	[Fact]
+	public void SpriteButtonSetsUpBesideAHandlerItCannotBind()
+	{
+		Host.Reset();
+		Transform cam = Cam();
+		foreach (string handler in new[] { "VoiceAudioManager.isPlaying", "EventDispatcher.SendEvent", "SpriteCamera.SpriteCamera.isLowRes" })
+		{
+			SpriteButton b = Under<SpriteButton>(cam, "SpriteButton", new Vector3(100, 100, 10));
+			b.spriteSet = Prefabs.SpriteSet();
+			b.handler = handler;
+			Host.RunFrames(1);
+			Assert.NotNull(b.GetComponent<MeshFilter>().sharedMesh);
+		}
+	}
+
+	[Fact]
 	public void OneShotReleasedOutsideOrAfterADragDoesNotFire()
 	{
 		Host.Reset();
@@ -133,7 +148,13 @@ public class InputTests
 		Input.Plan(4, 0, new Vector2(110, 110), TouchPhase.Began);
 		Input.Plan(5, 0, new Vector2(270, 110), TouchPhase.Moved);
 		Input.Plan(6, 0, new Vector2(270, 110), TouchPhase.Ended);
-		Host.RunFrames(7);
+		// A second touch coming down while the button is held.
+		Input.Plan(8, 0, Inside, TouchPhase.Began);
+		Input.Plan(9, 0, Inside, TouchPhase.Stationary);
+		Input.Plan(9, 1, Outside, TouchPhase.Began);
+		Input.Plan(10, 0, Inside, TouchPhase.Ended);
+		Input.Plan(10, 1, Outside, TouchPhase.Ended);
+		Host.RunFrames(11);
 		Assert.Empty(got);
 		Assert.False(b.down);
 	}
@@ -225,6 +246,14 @@ public class InputTests
 		Input.Plan(1, 0, new Vector2(250, 150), TouchPhase.Ended);
 		Host.RunFrames(1);
 		Assert.Equal(Vector2.zero, j.input);
+		// Kept in place: the area is the distance about the background.
+		j.moveToInitialTouch = j.keepPos = true;
+		j.background.transform.localPosition = new Vector3(300, 300, 10);
+		Input.Plan(1, 0, new Vector2(250, 250), TouchPhase.Began);
+		Input.Plan(2, 0, new Vector2(350, 250), TouchPhase.Moved);
+		Host.RunFrames(2);
+		Assert.Equal(0.5f, j.input.x, 3);
+		Assert.Equal(-0.5f, j.input.y, 3);
 	}
 
 	[Fact]
@@ -304,6 +333,12 @@ public class InputTests
 		Host.RunFrames(5);
 		Assert.Equal(60, c.displacement, 2);
 		Assert.Equal(560, go.transform.localPosition.y, 2);
+		c.adjustMaxDisplacementToScreenHeight = true;
+		Transform row = new GameObject("Row").transform;
+		row.parent = go.transform;
+		row.localPosition = new Vector3(0, -1000, 0);
+		c.UpdateMaxDisplacementBasedOnChildren();
+		Assert.Equal(360, c.maxDisplacement, 2);
 	}
 
 	[Fact]
@@ -370,6 +405,9 @@ public class InputTests
 		{
 			client.Connect(IPAddress.Loopback, 3355);
 			NetworkStream stream = client.GetStream();
+			// A message the game does not handle (the accelerometer) is passed over.
+			stream.Write(new byte[] { 0x4, 0, 0, 0 });
+			for (int i = 0; i < 20; i++) { Host.RunFrames(1); Thread.Sleep(5); }
 			// 1024x768 client: finger 3 down at (256, 192), that is (240, 160) on the 960x640 screen, then up.
 			stream.Write(new byte[] { 0x1, 3, 0, 1, 192, 0 });
 			bool seen = false;
@@ -421,5 +459,8 @@ public class InputTests
 		float[] ys = { 1, 2, 3, 4, 5, 6 };
 		foreach (float y in ys) { Input.acceleration = new Vector3(0, y, 0); Host.RunFrames(1); }
 		Assert.Equal(new Vector3(-4, 0, 0), smooth.input);
+		Input.deviceOrientation = DeviceOrientation.LandscapeRight;
+		Input.acceleration = new Vector3(0.1f, 0.2f, -0.9f);
+		Assert.Equal(new Vector3(0.2f, -0.1f, -0.9f), AccelerationInput.acceleration);
 	}
 }
