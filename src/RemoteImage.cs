@@ -33,10 +33,11 @@ public class RemoteImage : MonoBehaviour
 				__material = renderer.material;
 				__material.mainTexture = __tex;
 
+				float __scale = Mathf.Min(defaultWidth / __tex.width, defaultHeight / __tex.height);
 				__vertices[0] = new Vector3(0.0f,			0.0f, 0);
-				__vertices[1] = new Vector3(0.0f,			defaultHeight, 0);
-				__vertices[2] = new Vector3(defaultWidth,	defaultHeight, 0);
-    			__vertices[3] = new Vector3(defaultWidth,	0.0f, 0);
+				__vertices[1] = new Vector3(0.0f,			__tex.height * __scale, 0);
+				__vertices[2] = new Vector3(__tex.width * __scale,	__tex.height * __scale, 0);
+    			__vertices[3] = new Vector3(__tex.width * __scale,	0.0f, 0);
 				
 				__mesh.vertices = __vertices;
 				__mesh.RecalculateBounds();

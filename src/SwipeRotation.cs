@@ -12,7 +12,7 @@ public class SwipeRotation : MonoBehaviour
 	void OnEnable()
 	{
 		_currentRotation = _targetRotation = 0.0f;
-		_baseRot = transform.rotation;
+		_baseRot = target.rotation;
 		
 		_inputIndex = -1;
 		

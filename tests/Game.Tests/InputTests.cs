@@ -346,8 +346,10 @@ public class InputTests
 	{
 		Host.Reset();
 		GameObject model = new GameObject("Model");
+		model.SetActive(false);
 		SwipeRotation r = model.AddComponent<SwipeRotation>();
 		r.target = model.transform;
+		model.SetActive(true);
 		Input.Plan(1, 0, new Vector2(500, 300), TouchPhase.Began);
 		Input.Plan(2, 0, new Vector2(404, 300), TouchPhase.Moved);
 		Input.Plan(3, 0, new Vector2(404, 300), TouchPhase.Ended);

@@ -510,7 +510,7 @@ public class SpritesTests
 		Texture2D shown = (Texture2D)image.renderer.material.mainTexture;
 		Assert.Equal(3, shown.width);
 		Assert.Equal(Color.green, shown.GetPixel(2, 1));
-		Assert.Equal(new Vector3(64, 32, 0), MeshOf(image).vertices[2]);
+		Assert.Equal(new Vector3(48, 32, 0), MeshOf(image).vertices[2]);
 
 		string dir = Path.Combine(Path.GetTempPath(), "capture-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
