@@ -33,11 +33,13 @@ public class RemoteImage : MonoBehaviour
 				__material = renderer.material;
 				__material.mainTexture = __tex;
 
+				// the picture's aspect, fitted inside the default size
 				float __scale = Mathf.Min(defaultWidth / __tex.width, defaultHeight / __tex.height);
+				float __width = __tex.width * __scale, __height = __tex.height * __scale;
 				__vertices[0] = new Vector3(0.0f,			0.0f, 0);
-				__vertices[1] = new Vector3(0.0f,			__tex.height * __scale, 0);
-				__vertices[2] = new Vector3(__tex.width * __scale,	__tex.height * __scale, 0);
-    			__vertices[3] = new Vector3(__tex.width * __scale,	0.0f, 0);
+				__vertices[1] = new Vector3(0.0f,			__height, 0);
+				__vertices[2] = new Vector3(__width,	__height, 0);
+    			__vertices[3] = new Vector3(__width,	0.0f, 0);
 				
 				__mesh.vertices = __vertices;
 				__mesh.RecalculateBounds();
