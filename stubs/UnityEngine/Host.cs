@@ -155,7 +155,7 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy) continue;
 				if (t.IsInstanceOfType(go)) l.Add(go);
 				foreach (Component c in go._components)
-					if (!c._destroyed && t.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour) || ((Behaviour)c)._enabled || !typeof(Behaviour).IsAssignableFrom(t) || true)) l.Add(c);
+					if (!c._destroyed && t.IsInstanceOfType(c)) l.Add(c);
 			}
 			if (includeInactive)
 				foreach (Object a in _assets.Values)
