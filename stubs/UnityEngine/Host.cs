@@ -10,7 +10,6 @@ namespace UnityEngine
 	public static class Host
 	{
 		static List<GameObject> _objects = new List<GameObject>();
-		static List<Component> _awakePending = new List<Component>();
 		static List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
 		static Dictionary<string, Action> _sceneSetups = new Dictionary<string, Action>();
 		static List<string> _sceneOrder = new List<string>();
@@ -63,7 +62,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in _objects.ToArray()) DestroyNow(go);
-			_objects.Clear(); _awakePending.Clear(); _destroyQueue.Clear(); _pendingLoads.Clear();
+			_objects.Clear(); _destroyQueue.Clear(); _pendingLoads.Clear();
 			_sceneSetups.Clear(); _sceneOrder.Clear(); _assetBuilders.Clear(); _assets.Clear();
 			_fixedAccumulator = 0;
 			Time.Reset(); Input.Reset(); GUI.Reset(); Application.Reset(); Screen.SetSize(960, 640); Physics.Reset();
@@ -78,7 +77,6 @@ namespace UnityEngine
 		{
 			Time.BeginFrame();
 			Input.BeginFrame();
-			RunPendingAwakes();
 			foreach (MonoBehaviour m in Active<MonoBehaviour>()) if (!m._started && m.isActiveAndEnabled) { m._started = true; StartMessage(m); }
 			_fixedAccumulator += Time.deltaTime;
 			while (_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
@@ -238,7 +236,6 @@ namespace UnityEngine
 			b._onEnabled = false;
 			if (b is MonoBehaviour) { Invoke(b, "OnDisable", null, false); ((MonoBehaviour)b).StopAllCoroutines(); }
 		}
-		static void RunPendingAwakes() { }
 
 		internal static void EnabledChanged(Behaviour b)
 		{
