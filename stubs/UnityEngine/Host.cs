@@ -204,8 +204,8 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 				return true;
 			}
-			IEnumerator e2 = result as IEnumerator;
-			if (e2 != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, e2, null);
+			IEnumerator routine = result as IEnumerator;
+			if (routine != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, routine, null);
 			return true;
 		}
 		static void StartMessage(MonoBehaviour m) { Invoke(m, "Start", null, false); }
