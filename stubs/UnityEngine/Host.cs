@@ -19,7 +19,7 @@ namespace UnityEngine
 		static List<AsyncOperation> _pendingLoads = new List<AsyncOperation>();
 		internal static bool buildingAsset;
 		static float _fixedAccumulator;
-		/// <summary>Frames per second of the fixed frame step.</summary>
+		/// <summary>Seconds of the fixed frame step (60 frames a second).</summary>
 		public const float FrameStep = 1f / 60f;
 		public static event Action<string> frameLog;
 
@@ -52,7 +52,7 @@ namespace UnityEngine
 			return o;
 		}
 
-		/// <summary>Loads the scene registered first, or the one named (the boot scene).</summary>
+		/// <summary>Loads the named scene (the boot scene) as the first one.</summary>
 		public static void LoadFirst(string name)
 		{
 			LoadSceneNow(name, false);
