@@ -59,8 +59,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Host.Instantiate(original); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Host.Instantiate(original, position, rotation);
-			return copy;
+			return Host.Instantiate(original, position, rotation);
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Instantiate(original); }
 		public static Object FindObjectOfType(Type t)
