@@ -346,7 +346,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				float[] a = new float[16], inv = new float[16];
+				float[] a = new float[16];
 				for (int i = 0; i < 16; i++) a[i] = this[i / 4, i % 4];
 				// a is row-major here
 				float[,] m = new float[4, 8];
