@@ -9,8 +9,6 @@ public static class Prefabs
 	/// <summary>Registers every builder under its Resources path.</summary>
 	public static void Register()
 	{
-		// sprites and text
-		
 		// race
 		Host.RegisterAsset("Game/particle_pickup_effect", () => Host.BuildPrefab(BuildPickupEffect));
 		
