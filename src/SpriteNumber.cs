@@ -317,22 +317,22 @@ public class SpriteNumber : SpriteSetMaterial
 		{
 			// For example "Hud.Counter.points" gives three parts and an instance binding, while
 			// "Counter.total" gives two parts and a static binding.
-			string[] array = this.watchedValue.Split(new char[]
+			string[] __parts = this.watchedValue.Split(new char[]
 			{
 				'.'
 			}, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length == 3)
+			if (__parts.Length == 3)
 			{
-				string __goName = array[0].Trim();
-				string __scriptType = array[1].Trim();
-				string text = array[2].Trim();
-				this.SetupInstanceHandler(__goName, __scriptType, text);
+				string __goName = __parts[0].Trim();
+				string __scriptType = __parts[1].Trim();
+				string __member = __parts[2].Trim();
+				this.SetupInstanceHandler(__goName, __scriptType, __member);
 			}
-			else if (array.Length == 2)
+			else if (__parts.Length == 2)
 			{
-				string __scriptType2 = array[0].Trim();
-				string __member = array[1].Trim();
-				this.SetupStaticHandler(__scriptType2, __member);
+				string __scriptType = __parts[0].Trim();
+				string __member = __parts[1].Trim();
+				this.SetupStaticHandler(__scriptType, __member);
 			}
 			else
 			{
