@@ -353,17 +353,17 @@ public class SpriteNumber : SpriteSetMaterial
 			Debug.LogWarning("Unable to find script " + __scriptType + " - cannot use handler");
 			return;
 		}
-		MemberInfo[] member = type.GetMember(__member, BindingFlags.Static | BindingFlags.Public);
-		if (member.Length == 0)
+		MemberInfo[] members = type.GetMember(__member, BindingFlags.Static | BindingFlags.Public);
+		if (members.Length == 0)
 		{
 			Debug.LogWarning("Unable to find member " + this.watchedValue + " - cannot watch.");
 			return;
 		}
 		// Every public static member with this name is checked. The last one returning int wins,
 		// and each match reads the current value at once.
-		for (int i = 0; i < member.Length; i++)
+		for (int i = 0; i < members.Length; i++)
 		{
-			MemberInfo memberInfo = member[i];
+			MemberInfo memberInfo = members[i];
 			if (memberInfo.MemberType == MemberTypes.Property)
 			{
 				PropertyInfo property = type.GetProperty(__member);
@@ -401,14 +401,14 @@ public class SpriteNumber : SpriteSetMaterial
 	{
 		// GameObject.Find sees only active objects, and it runs once in Awake, so the target must
 		// exist and be active at that moment.
-		GameObject gameObject = GameObject.Find(__goName);
-		if (gameObject == null)
+		GameObject watchedObject = GameObject.Find(__goName);
+		if (watchedObject == null)
 		{
 			Debug.LogWarning("Unable to find GameObject: " + __goName + " - cannot watch member.");
 			return;
 		}
-		Component component = gameObject.GetComponent(__scriptType);
-		if (component == null)
+		Component script = watchedObject.GetComponent(__scriptType);
+		if (script == null)
 		{
 			Debug.LogWarning(string.Concat(new string[]
 			{
@@ -422,25 +422,25 @@ public class SpriteNumber : SpriteSetMaterial
 		}
 		// Without binding flags, GetMember searches both public instance and public static
 		// members.
-		MemberInfo[] member = component.GetType().GetMember(__member);
-		if (member.Length == 0)
+		MemberInfo[] members = script.GetType().GetMember(__member);
+		if (members.Length == 0)
 		{
 			Debug.LogWarning("Unable to find member " + this.watchedValue + " - cannot watch.");
 			return;
 		}
-		for (int i = 0; i < member.Length; i++)
+		for (int i = 0; i < members.Length; i++)
 		{
-			MemberInfo memberInfo = member[i];
+			MemberInfo memberInfo = members[i];
 			if (memberInfo.MemberType == MemberTypes.Property)
 			{
-				PropertyInfo property = component.GetType().GetProperty(__member);
+				PropertyInfo property = script.GetType().GetProperty(__member);
 				MethodInfo getMethod = property.GetGetMethod();
 				if (getMethod.ReturnType != typeof(int))
 				{
 					continue;
 				}
 				// Binds the getter to this component instance, so later polls read that component.
-				this._valueDelegate = (SpriteNumber.IntDelegate)Delegate.CreateDelegate(typeof(SpriteNumber.IntDelegate), component, getMethod);
+				this._valueDelegate = (SpriteNumber.IntDelegate)Delegate.CreateDelegate(typeof(SpriteNumber.IntDelegate), script, getMethod);
 				this._number = this._valueDelegate();
 			}
 			else if (memberInfo.MemberType == MemberTypes.Method)
@@ -450,7 +450,7 @@ public class SpriteNumber : SpriteSetMaterial
 				{
 					continue;
 				}
-				this._valueDelegate = (SpriteNumber.IntDelegate)Delegate.CreateDelegate(typeof(SpriteNumber.IntDelegate), component, method);
+				this._valueDelegate = (SpriteNumber.IntDelegate)Delegate.CreateDelegate(typeof(SpriteNumber.IntDelegate), script, method);
 				this._number = this._valueDelegate();
 			}
 		}
