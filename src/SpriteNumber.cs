@@ -477,13 +477,13 @@ public class SpriteNumber : SpriteSetMaterial
 	/// </summary>
 	public bool Validate()
 	{
-		SpriteNumber[] array = Resources.FindObjectsOfTypeAll(typeof(SpriteNumber)) as SpriteNumber[];
-		for (int i = 0; i < array.Length; i++)
+		SpriteNumber[] spriteNumbers = Resources.FindObjectsOfTypeAll(typeof(SpriteNumber)) as SpriteNumber[];
+		for (int i = 0; i < spriteNumbers.Length; i++)
 		{
-			if (array[i] != this)
+			if (spriteNumbers[i] != this)
 			{
-				MeshFilter component = array[i].GetComponent<MeshFilter>();
-				if (component != null && component.sharedMesh == this._mesh)
+				MeshFilter meshFilter = spriteNumbers[i].GetComponent<MeshFilter>();
+				if (meshFilter != null && meshFilter.sharedMesh == this._mesh)
 				{
 					this._mesh = null;
 					return false;
