@@ -554,8 +554,8 @@ public class SpriteNumber : SpriteSetMaterial
 			this._numbers = new SpriteNumber.Number[10];
 			for (int k = 0; k < this._numbers.Length; k++)
 			{
-				SpriteNumber.Number number = this.BuildNumber(this.guids[k]);
-				if (number == null)
+				SpriteNumber.Number template = this.BuildNumber(this.guids[k]);
+				if (template == null)
 				{
 					Debug.Log(string.Concat(new object[]
 					{
@@ -569,7 +569,7 @@ public class SpriteNumber : SpriteSetMaterial
 					this._numbers = null;
 					break;
 				}
-				this._numbers[k] = number;
+				this._numbers[k] = template;
 			}
 		}
 		if (!string.IsNullOrEmpty(this.negPrefixGUID))
@@ -591,31 +591,31 @@ public class SpriteNumber : SpriteSetMaterial
 		{
 			return null;
 		}
-		float x = sprite.pixelSize.x;
-		SpriteNumber.Number number = new SpriteNumber.Number();
-		number.guid = __guid;
-		number.width = x;
+		float width = sprite.pixelSize.x;
+		SpriteNumber.Number template = new SpriteNumber.Number();
+		template.guid = __guid;
+		template.width = width;
 		// Proportional glyphs span [-w, 0]. A monospace glyph is centred in a cell ending at 0: w
 		// = 20 and spacing = 4 give left = round(-10 + 2) - 4 = -12 and right = 8, so the centre
 		// is -2. spacing / 2 is integer division, so spacing 5 contributes 2.
-		float num = (!this._monoSpace) ? (-x) : ((float)Mathf.RoundToInt(-x * 0.5f + (float)(this._spacing / 2)) - (float)this._spacing);
-		float num2 = num + sprite.pixelSize.x;
+		float left = (!this._monoSpace) ? (-width) : ((float)Mathf.RoundToInt(-width * 0.5f + (float)(this._spacing / 2)) - (float)this._spacing);
+		float right = left + sprite.pixelSize.x;
 		// The vertical extent runs from padding.y up by the sprite's pixel height.
-		float num3 = sprite.padding.y;
-		float num4 = num3 + sprite.pixelSize.y;
-		number.vertices = new Vector3[4];
-		number.vertices[0] = new Vector3(num, num3, 0f);
-		number.vertices[1] = new Vector3(num, num4, 0f);
-		number.vertices[2] = new Vector3(num2, num4, 0f);
-		number.vertices[3] = new Vector3(num2, num3, 0f);
+		float bottom = sprite.padding.y;
+		float top = bottom + sprite.pixelSize.y;
+		template.vertices = new Vector3[4];
+		template.vertices[0] = new Vector3(left, bottom, 0f);
+		template.vertices[1] = new Vector3(left, top, 0f);
+		template.vertices[2] = new Vector3(right, top, 0f);
+		template.vertices[3] = new Vector3(right, bottom, 0f);
 		Rect source = sprite.source;
-		number.uvs = new Vector2[4];
+		template.uvs = new Vector2[4];
 		// The sprite's source rect is used as UV coordinates as is.
-		number.uvs[0] = new Vector2(source.x, source.y);
-		number.uvs[1] = new Vector2(source.x, source.y + source.height);
-		number.uvs[2] = new Vector2(source.x + source.width, source.y + source.height);
-		number.uvs[3] = new Vector2(source.x + source.width, source.y);
-		return number;
+		template.uvs[0] = new Vector2(source.x, source.y);
+		template.uvs[1] = new Vector2(source.x, source.y + source.height);
+		template.uvs[2] = new Vector2(source.x + source.width, source.y + source.height);
+		template.uvs[3] = new Vector2(source.x + source.width, source.y);
+		return template;
 	}
 
 	private void UpdateMesh()
