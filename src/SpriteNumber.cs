@@ -626,35 +626,35 @@ public class SpriteNumber : SpriteSetMaterial
 			return;
 		}
 		// The digits come from the absolute value; the sign is drawn separately by the prefix.
-		int num = Mathf.Abs(this._number);
-		float num2 = 0f;
-		int num3 = 0;
-		// Digits are placed right to left with num2 as the leftward offset. Example: 305, glyphs
-		// 10 wide, spacing 2, proportional: 5 at offset 0, 0 at 12, 3 at 24, ending with num2 =
+		int remaining = Mathf.Abs(this._number);
+		float offset = 0f;
+		int digitCount = 0;
+		// Digits are placed right to left, each offset further leftward. Example: 305, glyphs
+		// 10 wide, spacing 2, proportional: 5 at offset 0, 0 at 12, 3 at 24, ending with offset =
 		// 34.
 		for (int i = 0; i < this.maxDigits; i++)
 		{
-			num3 = i + 1;
+			digitCount = i + 1;
 			if (i > 0)
 			{
-				num2 += (float)this.spacing;
+				offset += (float)this.spacing;
 			}
-			int num4 = num % 10;
-			SpriteNumber.Number number = this._numbers[num4];
+			int digit = remaining % 10;
+			SpriteNumber.Number template = this._numbers[digit];
 			for (int j = 0; j < 4; j++)
 			{
-				this._vertices[i * 4 + j] = number.vertices[j] - Vector3.right * num2;
-				this._uvs[i * 4 + j] = number.uvs[j];
+				this._vertices[i * 4 + j] = template.vertices[j] - Vector3.right * offset;
+				this._uvs[i * 4 + j] = template.uvs[j];
 			}
-			num /= 10;
+			remaining /= 10;
 			if (!this._monoSpace)
 			{
-				num2 += number.width;
+				offset += template.width;
 			}
 			// The digit is written before this test, so 0 still shows a single "0". Quads after
 			// the last digit collapse to the origin with zero area and draw nothing; their UVs are
 			// left as they are.
-			if (num == 0 && !this._leadingZeroes)
+			if (remaining == 0 && !this._leadingZeroes)
 			{
 				for (int k = (i + 1) * 4; k < this._vertices.Length; k++)
 				{
@@ -665,50 +665,50 @@ public class SpriteNumber : SpriteSetMaterial
 		}
 		// The minus sign needs a spare quad, so it never shows when leadingZeroes fills every slot
 		// or the digits use all maxDigits.
-		if (this._number < 0 && this._negPrefix != null && num3 < this.maxDigits)
+		if (this._number < 0 && this._negPrefix != null && digitCount < this.maxDigits)
 		{
-			num2 += (float)this.spacing;
+			offset += (float)this.spacing;
 			SpriteNumber.Number negPrefix = this._negPrefix;
 			for (int l = 0; l < 4; l++)
 			{
-				this._vertices[num3 * 4 + l] = negPrefix.vertices[l] - Vector3.right * num2;
-				this._uvs[num3 * 4 + l] = negPrefix.uvs[l];
+				this._vertices[digitCount * 4 + l] = negPrefix.vertices[l] - Vector3.right * offset;
+				this._uvs[digitCount * 4 + l] = negPrefix.uvs[l];
 			}
-			num /= 10;
+			remaining /= 10;
 			if (!this._monoSpace)
 			{
-				num2 += negPrefix.width;
+				offset += negPrefix.width;
 			}
 		}
 		// In monospace only spacing advances the offset, and this final step closes the last cell,
 		// so width = digit count × spacing.
 		if (this._monoSpace)
 		{
-			num2 += (float)this.spacing;
+			offset += (float)this.spacing;
 		}
-		this._width = num2;
-		float num5 = 0f;
+		this._width = offset;
+		float shift = 0f;
 		// The row spans [-width, 0] by default (Right). Left shifts by width, and Center by half
 		// the width rounded; the 305 example shifts by 34 or 17.
 		if (this.alignment == HorizontalAlignment.Left)
 		{
-			num5 = this._width;
+			shift = this._width;
 			for (int m = 0; m < this.maxDigits; m++)
 			{
 				for (int n = 0; n < 4; n++)
 				{
-					this._vertices[m * 4 + n].x = this._vertices[m * 4 + n].x + num5;
+					this._vertices[m * 4 + n].x = this._vertices[m * 4 + n].x + shift;
 				}
 			}
 		}
 		else if (this.alignment == HorizontalAlignment.Center)
 		{
-			num5 = Mathf.Round(this._width / 2f);
-			for (int num6 = 0; num6 < this.maxDigits; num6++)
+			shift = Mathf.Round(this._width / 2f);
+			for (int m = 0; m < this.maxDigits; m++)
 			{
-				for (int num7 = 0; num7 < 4; num7++)
+				for (int n = 0; n < 4; n++)
 				{
-					this._vertices[num6 * 4 + num7].x = this._vertices[num6 * 4 + num7].x + num5;
+					this._vertices[m * 4 + n].x = this._vertices[m * 4 + n].x + shift;
 				}
 			}
 		}
@@ -718,19 +718,19 @@ public class SpriteNumber : SpriteSetMaterial
 		{
 			Vector3 right = base.transform.right;
 			Vector3 up = base.transform.up;
-			float num8 = this._anchoredOffset.x + num5;
-			float num9 = this._anchoredOffset.y;
+			float anchorX = this._anchoredOffset.x + shift;
+			float anchorY = this._anchoredOffset.y;
 			switch (this._anchoredAlignment)
 			{
 			case HorizontalAlignment.Left:
-				this._anchored.transform.localPosition = base.transform.localPosition + right * (num8 - this._width) + up * num9;
+				this._anchored.transform.localPosition = base.transform.localPosition + right * (anchorX - this._width) + up * anchorY;
 				break;
 			case HorizontalAlignment.Center:
-				this._anchored.transform.localPosition = base.transform.localPosition + right * (num8 - this._width * 0.5f) + up * num9;
+				this._anchored.transform.localPosition = base.transform.localPosition + right * (anchorX - this._width * 0.5f) + up * anchorY;
 				break;
 			case HorizontalAlignment.Right:
 			default:
-				this._anchored.transform.localPosition = base.transform.localPosition + right * num8 + up * num9;
+				this._anchored.transform.localPosition = base.transform.localPosition + right * anchorX + up * anchorY;
 				break;
 			}
 		}
