@@ -598,7 +598,7 @@ public class SpriteNumber : SpriteSetMaterial
 		// Proportional glyphs span [-w, 0]. A monospace glyph is centred in a cell ending at 0: w
 		// = 20 and spacing = 4 give left = round(-10 + 2) - 4 = -12 and right = 8, so the centre
 		// is -2. spacing / 2 is integer division, so spacing 5 contributes 2.
-		float left = (!this._monoSpace) ? (-width) : ((float)Mathf.RoundToInt(-width * 0.5f + (float)(this._spacing / 2)) - (float)this._spacing);
+		float left = (!this._monoSpace) ? (-width) : ((float)Mathf.RoundToInt(-width * 0.5f + (float)(this._spacing / 2)) - this._spacing);
 		float right = left + sprite.pixelSize.x;
 		// The vertical extent runs from padding.y up by the sprite's pixel height.
 		float bottom = sprite.padding.y;
@@ -637,7 +637,7 @@ public class SpriteNumber : SpriteSetMaterial
 			digitCount = i + 1;
 			if (i > 0)
 			{
-				offset += (float)this.spacing;
+				offset += this.spacing;
 			}
 			int digit = remaining % 10;
 			SpriteNumber.Number template = this._numbers[digit];
@@ -667,7 +667,7 @@ public class SpriteNumber : SpriteSetMaterial
 		// or the digits use all maxDigits.
 		if (this._number < 0 && this._negPrefix != null && digitCount < this.maxDigits)
 		{
-			offset += (float)this.spacing;
+			offset += this.spacing;
 			SpriteNumber.Number negPrefix = this._negPrefix;
 			for (int l = 0; l < 4; l++)
 			{
@@ -684,7 +684,7 @@ public class SpriteNumber : SpriteSetMaterial
 		// so width = digit count × spacing.
 		if (this._monoSpace)
 		{
-			offset += (float)this.spacing;
+			offset += this.spacing;
 		}
 		this._width = offset;
 		float shift = 0f;
