@@ -197,7 +197,7 @@ public class SpriteNumber : SpriteSetMaterial
 			{
 				// Clamped to at least 1 so the quad pool is never empty. The comparison uses the
 				// unclamped value, so setting 0 when it is already 1 still runs Setup.
-				this._maxDigits = Mathf.Max(value, 0x1);
+				this._maxDigits = Mathf.Max(value, 1);
 				this.Setup(true);
 			}
 		}
