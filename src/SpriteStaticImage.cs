@@ -247,12 +247,12 @@ public class SpriteStaticImage : SpriteSetMaterial
 		bool result = true;
 		// When another SpriteStaticImage's MeshFilter holds this same mesh, the reference is
 		// dropped so the next Setup makes a fresh one instead of editing both.
-		SpriteStaticImage[] array = Resources.FindObjectsOfTypeAll(typeof(SpriteStaticImage)) as SpriteStaticImage[];
-		for (int i = 0; i < array.Length; ++i)
+		SpriteStaticImage[] images = Resources.FindObjectsOfTypeAll(typeof(SpriteStaticImage)) as SpriteStaticImage[];
+		for (int i = 0; i < images.Length; ++i)
 		{
-			if (array[i] != this)
+			if (images[i] != this)
 			{
-				MeshFilter meshFilter = array[i].GetComponent<MeshFilter>();
+				MeshFilter meshFilter = images[i].GetComponent<MeshFilter>();
 				if (meshFilter != null && meshFilter.sharedMesh == _mesh)
 				{
 					_mesh = null;
