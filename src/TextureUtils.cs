@@ -98,13 +98,13 @@ public class TextureUtils
 			scaledH = originalH;
 		}
 		
-		Texture2D texture1 = new Texture2D(scaledW, scaledH);
+		Texture2D scaledTexture = new Texture2D(scaledW, scaledH);
 		
-		texture1.SetPixels(scaledColors);
-		texture1.Apply();
+		scaledTexture.SetPixels(scaledColors);
+		scaledTexture.Apply();
 		
 		
 		
-		return texture1;
+		return scaledTexture;
 	}
 }
