@@ -290,8 +290,8 @@ public class TexturePacker
 			if(!canFitRange)
 			{
 				//all power of 2
-				int nextWidth1 = curWidth;
-				int nextHeight1 = curHeight;
+				int nextWidth = curWidth;
+				int nextHeight = curHeight;
 				
 				switch(shapeHint)
 				{
@@ -299,46 +299,46 @@ public class TexturePacker
 					
 						if(curTryCount % 2 == 0)
 						{
-							nextWidth1 = curHeight;
-							nextHeight1 = curWidth;
+							nextWidth = curHeight;
+							nextHeight = curWidth;
 						}
 						else 
 						{
-							nextHeight1 *= 2;
+							nextHeight *= 2;
 						}
 
 					break;
 					case ShapeHint.Square:
 					
-						nextWidth1 = curWidth * 2;
-						nextHeight1 = curHeight * 2;
+						nextWidth = curWidth * 2;
+						nextHeight = curHeight * 2;
 					
 					break;
 					case ShapeHint.Wide:
 					
-						nextWidth1 *= 2;
+						nextWidth *= 2;
 					
-						if(nextWidth1 > maxWidth && nextHeight1 < maxHeight)
+						if(nextWidth > maxWidth && nextHeight < maxHeight)
 						{
-							nextWidth1 = maxWidth;
-							nextHeight1 *= 2;
+							nextWidth = maxWidth;
+							nextHeight *= 2;
 						}
 					
 					break;
 					case ShapeHint.Tall:
 					
-						nextHeight1 *= 2;
+						nextHeight *= 2;
 					
-						if(nextHeight1 > maxHeight && nextWidth1 < maxWidth)
+						if(nextHeight > maxHeight && nextWidth < maxWidth)
 						{
-							nextHeight1 = maxHeight;
-							nextWidth1 *= 2;
+							nextHeight = maxHeight;
+							nextWidth *= 2;
 						}
 					
 					break;
 				}
 				
-				if(nextWidth1 > maxWidth || nextHeight1 > maxHeight)
+				if(nextWidth > maxWidth || nextHeight > maxHeight)
 				{
 					//escape while loop because we don't have any more candidate sizes to try
 					if(!insertAsMuchAsPossible)
@@ -349,8 +349,8 @@ public class TexturePacker
 				else
 				{
 					//attempt to pack textures again with these new dimensions
-					curWidth = nextWidth1;
-					curHeight = nextHeight1;
+					curWidth = nextWidth;
+					curHeight = nextHeight;
 					continue;
 				}
 			}
