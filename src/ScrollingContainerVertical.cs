@@ -205,12 +205,12 @@ public class ScrollingContainerVertical : MonoBehaviour
 			return false;
 	    if(__event == InputEvent.Hold)
 		{	
-			float delta_x = __position.y - lastPos;
+			float delta_y = __position.y - lastPos;
 			
 			lastPos = __position.y;
 			
-			displacement += delta_x * (_inputScale);
-			velocity = delta_x / _deltaTime;
+			displacement += delta_y * (_inputScale);
+			velocity = delta_y / _deltaTime;
 		}
 		else if(__event == InputEvent.Up)
 		{
