@@ -587,20 +587,20 @@ public class SpriteButton : SpriteSetMaterial {
 	private	bool	IsInsideButton(Vector2 __coord) {
 		if (__cam == null) return false;
 		if (_boundsFrame != InputController.Instance.frame) {
-			Vector3	topLeft = transform.TransformPoint(_offset);
-			Vector3 topRight = transform.TransformPoint(_offset + Vector2.right*_size.x);
-			Vector3 bottomLeft = transform.TransformPoint(_offset + Vector2.up*_size.y);
-			Vector3 bottomRight = transform.TransformPoint(_offset + _size);
+			Vector3	bottomLeft = transform.TransformPoint(_offset);
+			Vector3 bottomRight = transform.TransformPoint(_offset + Vector2.right*_size.x);
+			Vector3 topLeft = transform.TransformPoint(_offset + Vector2.up*_size.y);
+			Vector3 topRight = transform.TransformPoint(_offset + _size);
 
-			topLeft = __cam.WorldToScreenPoint(topLeft);
-			topRight = __cam.WorldToScreenPoint(topRight);
 			bottomLeft = __cam.WorldToScreenPoint(bottomLeft);
 			bottomRight = __cam.WorldToScreenPoint(bottomRight);
+			topLeft = __cam.WorldToScreenPoint(topLeft);
+			topRight = __cam.WorldToScreenPoint(topRight);
 	
-			_screenBounds.x = Mathf.Min(topLeft.x, Mathf.Min(topRight.x, Mathf.Min(bottomLeft.x, bottomRight.x)));
-			_screenBounds.y = Mathf.Min(topLeft.y, Mathf.Min(topRight.y, Mathf.Min(bottomLeft.y, bottomRight.y)));
-			_screenBounds.width = Mathf.Max(topLeft.x, Mathf.Max(topRight.x, Mathf.Max(bottomLeft.x, bottomRight.x))) - _screenBounds.x;
-			_screenBounds.height = Mathf.Max(topLeft.y, Mathf.Max(topRight.y, Mathf.Max(bottomLeft.y, bottomRight.y))) - _screenBounds.y;
+			_screenBounds.x = Mathf.Min(bottomLeft.x, Mathf.Min(bottomRight.x, Mathf.Min(topLeft.x, topRight.x)));
+			_screenBounds.y = Mathf.Min(bottomLeft.y, Mathf.Min(bottomRight.y, Mathf.Min(topLeft.y, topRight.y)));
+			_screenBounds.width = Mathf.Max(bottomLeft.x, Mathf.Max(bottomRight.x, Mathf.Max(topLeft.x, topRight.x))) - _screenBounds.x;
+			_screenBounds.height = Mathf.Max(bottomLeft.y, Mathf.Max(bottomRight.y, Mathf.Max(topLeft.y, topRight.y))) - _screenBounds.y;
 			
 			_boundsFrame = InputController.Instance.frame;
 		}
@@ -638,14 +638,14 @@ public class SpriteButton : SpriteSetMaterial {
 			size.y *= _sizeOverride;
 		}
 
-		Vector3	topLeft = transform.TransformPoint(offset);
-		Vector3 topRight = transform.TransformPoint(offset + Vector2.right*size.x);
-		Vector3 bottomLeft = transform.TransformPoint(offset + Vector2.up*size.y);
-		Vector3 bottomRight = transform.TransformPoint(offset + size);
-		Gizmos.DrawLine(topLeft, topRight);
-		Gizmos.DrawLine(topLeft, bottomLeft);
+		Vector3	bottomLeft = transform.TransformPoint(offset);
+		Vector3 bottomRight = transform.TransformPoint(offset + Vector2.right*size.x);
+		Vector3 topLeft = transform.TransformPoint(offset + Vector2.up*size.y);
+		Vector3 topRight = transform.TransformPoint(offset + size);
 		Gizmos.DrawLine(bottomLeft, bottomRight);
-		Gizmos.DrawLine(bottomRight, topRight);
+		Gizmos.DrawLine(bottomLeft, topLeft);
+		Gizmos.DrawLine(topLeft, topRight);
+		Gizmos.DrawLine(topRight, bottomRight);
 	}
 
 	public void SetHandler(FunctionDelegate __functionHandler) {
