@@ -472,7 +472,7 @@ public class SpriteButton : SpriteSetMaterial {
 
 	private bool	HandleOneShotButton(InputEvent __event, Vector2 __pos) {
 		bool	handled = false;
-		bool	tentative = false;
+		bool	cancel = false;
 		bool	newState = false;
 
 		if (_down) {
@@ -481,10 +481,10 @@ public class SpriteButton : SpriteSetMaterial {
 					newState = true;
 					handled = true;
 				} else {
-					tentative = true;
+					cancel = true;
 				}
 			} else if (__event == InputEvent.Down) {
-				tentative = true; // another touch came down
+				cancel = true; // another touch came down
 			}
 		} else {
 			if (__event == InputEvent.Down) {
@@ -496,7 +496,7 @@ public class SpriteButton : SpriteSetMaterial {
 		}
 
 		if (newState != _down) {
-			if (_down && !newState && !tentative) {
+			if (_down && !newState && !cancel) {
 				// Button was pressed and is now released, call handler
 				LaunchHandler();
 			}
