@@ -385,10 +385,10 @@ public class InputButton : MonoBehaviour
 			{
 				if (cancelOnDragThreshold > 0.0f)
 				{
-					Vector2 cancelOnDragReference = __pos / Screen.width - _cancelOnDragReference;
+					Vector2 drag = __pos / Screen.width - _cancelOnDragReference;
 					
-					if (Mathf.Abs(cancelOnDragReference.x) > cancelOnDragThreshold || 
-						Mathf.Abs(cancelOnDragReference.y) > cancelOnDragThreshold)
+					if (Mathf.Abs(drag.x) > cancelOnDragThreshold || 
+						Mathf.Abs(drag.y) > cancelOnDragThreshold)
 						_isPressing = false;
 				}
 				
@@ -429,11 +429,11 @@ public class InputButton : MonoBehaviour
     {
 			if (__event == InputEvent.Hold)
 			{
-				Vector2 cancelOnDragReference = __pos / Screen.width - _cancelOnDragReference;
+				Vector2 drag = __pos / Screen.width - _cancelOnDragReference;
 				
 				if (cancelOnDragThreshold > 0.0f && 
-					(Mathf.Abs(cancelOnDragReference.x) > cancelOnDragThreshold || 
-					Mathf.Abs(cancelOnDragReference.y) > cancelOnDragThreshold))
+					(Mathf.Abs(drag.x) > cancelOnDragThreshold || 
+					Mathf.Abs(drag.y) > cancelOnDragThreshold))
 					cancel = true;
 				else if ( IsInsideButton(__pos) )
 				{
