@@ -273,7 +273,7 @@ public class InputJoystick : MonoBehaviour {
 			_boundsFrame = InputController.Instance.frame;
 		}
 		
-		if ( _screenBounds.Contains((Vector2)__coord) ) {
+		if ( _screenBounds.Contains(__coord) ) {
 			return true;
 		}
 						

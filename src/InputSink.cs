@@ -85,7 +85,7 @@ public class InputSink : MonoBehaviour {
 			_boundsFrame = InputController.Instance.frame;
 		}
 		
-		if ( _screenBounds.Contains((Vector2)__coord) ) {
+		if ( _screenBounds.Contains(__coord) ) {
 			return true;
 		}
 		

@@ -169,7 +169,7 @@ public class InputSwipeArea : MonoBehaviour {
 			_boundsFrame = InputController.Instance.frame;
 		}
 		
-		if ( _screenBounds.Contains((Vector2)__coord) ) {
+		if ( _screenBounds.Contains(__coord) ) {
 			return true;
 		}
 		
