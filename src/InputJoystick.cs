@@ -147,7 +147,7 @@ public class InputJoystick : MonoBehaviour {
 						
 						// Converts the screen centre into the background's parent space and keeps
 						// the background's own z.
-						Vector3 world_center = __cam.ScreenToWorldPoint((Vector3)_centerPos);
+						Vector3 world_center = __cam.ScreenToWorldPoint(_centerPos);
 						Vector3 local_center = background.transform.parent.InverseTransformPoint(world_center);
 						
 						local_center.z = background.transform.localPosition.z;
@@ -201,7 +201,7 @@ public class InputJoystick : MonoBehaviour {
 					EventDispatcher.SendEvent(eventHandler, this);
 				}
 				
-				Vector3 world_pos = __cam.ScreenToWorldPoint((Vector3)__pos);
+				Vector3 world_pos = __cam.ScreenToWorldPoint(__pos);
 				Vector3 local_pos = hat.transform.parent.InverseTransformPoint(world_pos);
 				
 				// When moving, the hat is limited to ±distance local units around the background.
