@@ -193,9 +193,7 @@ public class InputJoystick : MonoBehaviour {
 				float valueX = Mathf.Clamp01(responseCurve.Evaluate(Mathf.Abs(x)));
 				float valueY = Mathf.Clamp01(responseCurve.Evaluate(Mathf.Abs(y)));
 				
-				Vector2 joystickPos = new Vector2(valueX * Mathf.Sign(x), valueY * Mathf.Sign(y));
-				
-				_input = joystickPos;
+				_input = new Vector2(valueX * Mathf.Sign(x), valueY * Mathf.Sign(y));
 				if ( !string.IsNullOrEmpty(eventHandler) ) {
 					// Listeners receive the joystick itself and read input from it.
 					EventDispatcher.SendEvent(eventHandler, this);
