@@ -205,9 +205,9 @@ public class HighscoreListFB : MonoBehaviour {
 				__go.transform.localScale = Vector3.one;
 				__go.transform.localPosition = __offset * (i - 1); 
 							
-				HighscoreListRow __ar = __go.GetComponent<HighscoreListRow>();
-				__ar.SetupData(__jsonList[i]);
-				__ar.achievemntWindow = this;
+				HighscoreListRow __row = __go.GetComponent<HighscoreListRow>();
+				__row.SetupData(__jsonList[i]);
+				__row.achievemntWindow = this;
 				
 				_itemList.Add(__go);
 			}
