@@ -187,7 +187,7 @@ public class FadeInMainMenuStuff : MonoBehaviour {
 		
 		if(closeHandler != null)
 		{
-			closeHandler((object)null);
+			closeHandler(null);
 		}
 	}
 	
