@@ -313,12 +313,12 @@ public class TutorialLogic : MonoBehaviour
         else
         {
             Support.timeScale = 0.05f;
-            StartCoroutine(EndTutorial8());
+            StartCoroutine(EndTutorial7());
             SetTextPlain(DialogStrings.GetTutorialText7());
         }
     }
 
-    IEnumerator EndTutorial8()
+    IEnumerator EndTutorial7()
     {
         yield return new WaitForSeconds(0.3f);
         Support.timeScale = 1;
