@@ -251,16 +251,16 @@ public class AudioSyncPlayer : MonoBehaviour {
 				}
 			} else {
 				if (playAudio) {
-					int keyCound = 0;
+					int keyCount = 0;
 
 					float time = _prevTime;
 					if (time <= 0) {
 						time = float.MinValue;
 					}
 	
-					AudioSync.AudioClipKey[] keys = _currentAS.audioClips.FindKeys(time, _time, out keyCound);
+					AudioSync.AudioClipKey[] keys = _currentAS.audioClips.FindKeys(time, _time, out keyCount);
 
-					if (keyCound > 0) {
+					if (keyCount > 0) {
 
 
 						float offset = _time - keys[0].time;
