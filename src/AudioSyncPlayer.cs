@@ -306,7 +306,7 @@ public class AudioSyncPlayer : MonoBehaviour {
 		__timeLine.Sample (_time, ref __transform, out pos, out rotation);
 		
 		_ssi.SetSpriteTransform (__transform, pos, rotation, __spriteIndex);
-		__transform = __transform * Matrix4x4.TRS ((Vector3)pos, Quaternion.Euler (0, 0, rotation), Vector3.one);
+		__transform = __transform * Matrix4x4.TRS (pos, Quaternion.Euler (0, 0, rotation), Vector3.one);
 		
 		AudioSync.SpriteKey key = __timeLine.FindEvent (_time);
 		if (key != null) {
@@ -377,13 +377,13 @@ public class AudioSyncPlayer : MonoBehaviour {
 				t = t + 0.1f;
 				
 				if (i > 0) {
-					Gizmos.DrawLine ((Vector3)lastPos, (Vector3)pos);
+					Gizmos.DrawLine (lastPos, pos);
 				}
 			}
 		} else {
 			__timeLine.Sample (_time, ref __transform, out pos, out rotation);
 			
-			__transform = __transform * Matrix4x4.TRS ((Vector3)pos, Quaternion.Euler (0, 0, rotation), Vector3.one);
+			__transform = __transform * Matrix4x4.TRS (pos, Quaternion.Euler (0, 0, rotation), Vector3.one);
 			
 			for (int i=0; i<__timeLine.timeLines.Count; ++i) {
 				PlotActiveTimeLine (__timeLine.timeLines [i], __transform);
