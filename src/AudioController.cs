@@ -44,12 +44,12 @@ public class AudioController : MonoBehaviour
     //////////////////////////////////////////////
     // Static methods to control music
 
-    public static void Init(AudioController.musicStates ___musicState)
+    public static void Init(AudioController.musicStates __musicState)
     {
         if (_Instance == null)
         {
             Init();
-            _Instance._musicState = ___musicState;
+            _Instance._musicState = __musicState;
         }
     }
 
