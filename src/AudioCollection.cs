@@ -41,11 +41,11 @@ public class AudioCollection : ScriptableObject
 
     public bool FindDescriptionForClip(AudioClip __clip, out string __description)
     {
-        foreach (var clip in entries)
+        foreach (var entry in entries)
         {
-            if (clip.audioClip == __clip)
+            if (entry.audioClip == __clip)
             {
-                __description = clip.desc;
+                __description = entry.desc;
                 return true;
             }
         }
