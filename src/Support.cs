@@ -1582,24 +1582,24 @@ public class Support
     /// </summary>
     public static Vector2 GetClosestPointOnLine(Vector2 lineStart, Vector2 lineEnd, Vector2 point, bool segmentClamp)
     {
-        Vector2 lhs = point - lineStart;
-        Vector2 vector2 = lineEnd - lineStart;
-        float num = vector2.x * vector2.x + vector2.y * vector2.y;
-        float num2 = lhs.x * vector2.x + lhs.y * vector2.y;
-        float num3 = num2 / num;
+        Vector2 toPoint = point - lineStart;
+        Vector2 direction = lineEnd - lineStart;
+        float directionMag2 = direction.x * direction.x + direction.y * direction.y;
+        float dot = toPoint.x * direction.x + toPoint.y * direction.y;
+        float parameter = dot / directionMag2;
         if (segmentClamp)
         {
-            if (num3 < 0f)
+            if (parameter < 0f)
             {
-                num3 = 0f;
+                parameter = 0f;
             }
-            else if (num3 > 1f)
+            else if (parameter > 1f)
             {
-                num3 = 1f;
+                parameter = 1f;
             }
         }
-        Vector2 vector3 = lineStart + vector2 * num3;
-        return vector3;
+        Vector2 closestPoint = lineStart + direction * parameter;
+        return closestPoint;
     }
 
     /// <summary>
