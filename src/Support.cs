@@ -1598,8 +1598,7 @@ public class Support
                 parameter = 1f;
             }
         }
-        Vector2 closestPoint = lineStart + direction * parameter;
-        return closestPoint;
+        return lineStart + direction * parameter;
     }
 
     /// <summary>
