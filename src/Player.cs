@@ -259,7 +259,7 @@ public class Player : MonoBehaviour
 		//find out if they are running
 		if(Input.GetKey(KeyCode.LeftShift))
 		{
-			_walkVelocity = 12;
+			_walkVelocity = RUN_VELOCITY;
 			
 			if(_grounded)
 			{
@@ -268,7 +268,7 @@ public class Player : MonoBehaviour
 		}
 		else
 		{
-			_walkVelocity = 4;
+			_walkVelocity = WALK_VELOCITY;
 			
 			if(_grounded)
 			{
@@ -293,7 +293,7 @@ public class Player : MonoBehaviour
 		//find out if they are running
 		if(Input.GetKey(KeyCode.LeftShift))
 		{
-			_walkVelocity = -12;
+			_walkVelocity = -RUN_VELOCITY;
 			
 			if(_grounded)
 			{
@@ -302,7 +302,7 @@ public class Player : MonoBehaviour
 		}
 		else
 		{
-			_walkVelocity = -4;
+			_walkVelocity = -WALK_VELOCITY;
 			
 			if(_grounded)
 			{
