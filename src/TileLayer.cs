@@ -2205,12 +2205,12 @@ public partial class TileLayer : MonoBehaviour
     {
       for (int i = 0; i < _batches.Length; i++)
       {
-        Batch __mesh = _batches[i];
-        Transform __T = __mesh.meshContainer.transform.FindChild("Translucent");
+        Batch __batch = _batches[i];
+        Transform __translucent = __batch.meshContainer.transform.FindChild("Translucent");
         
-        if (__T != null)
+        if (__translucent != null)
         {
-          __T.renderer.sharedMaterial = __material;
+          __translucent.renderer.sharedMaterial = __material;
         }
       }
     }
