@@ -1012,8 +1012,8 @@ public partial class TileLayer : MonoBehaviour
           
           if (__steps > 0)
           {
-            GameObject __side = AddCollider(i + 0.05f, _gridHeight - (j + 0.1f + ((float)(__steps) * 0.5f)), __colliderContainer);
-            __side.transform.localScale = new Vector3(0.1f, (float)(__steps), 1);
+            GameObject __side = AddCollider(i + 0.05f, _gridHeight - (j + 0.1f + (__steps * 0.5f)), __colliderContainer);
+            __side.transform.localScale = new Vector3(0.1f, __steps, 1);
           }
         }
         
@@ -1038,8 +1038,8 @@ public partial class TileLayer : MonoBehaviour
           
           if (__steps > 0)
           {
-            GameObject __side = AddCollider(i + 1 - 0.05f, _gridHeight - (j + 0.1f + ((float)(__steps) * 0.5f)), __colliderContainer);
-            __side.transform.localScale = new Vector3(0.1f, (float)(__steps), 1);
+            GameObject __side = AddCollider(i + 1 - 0.05f, _gridHeight - (j + 0.1f + (__steps * 0.5f)), __colliderContainer);
+            __side.transform.localScale = new Vector3(0.1f, __steps, 1);
           }
         }
       }
