@@ -2089,20 +2089,20 @@ public partial class TileLayer : MonoBehaviour
       int __cx = __tileCoord % _gridWidth;
       int __cy = __tileCoord / _gridWidth;
       
-      int __mid = CoordToIndex(__cx, __cy - 1);
+      int __uid = CoordToIndex(__cx, __cy - 1);
       int __lid = CoordToIndex(__cx - 1, __cy);
       int __rid = CoordToIndex(__cx + 1, __cy);
       int __did = CoordToIndex(__cx, __cy + 1);
       
-      Cell __mc = ResolveCell(__cx, __cy - 1);
+      Cell __uc = ResolveCell(__cx, __cy - 1);
       Cell __lc = ResolveCell(__cx - 1, __cy);
       Cell __rc = ResolveCell(__cx + 1, __cy);
       Cell __dc = ResolveCell(__cx, __cy + 1);
       
-      if (__mc != null && __mc.filled)
+      if (__uc != null && __uc.filled)
       {
-        if (!__island.Contains(__mid) && !__traversalQueue.Contains(__mid))
-          __traversalQueue.Add(__mid);
+        if (!__island.Contains(__uid) && !__traversalQueue.Contains(__uid))
+          __traversalQueue.Add(__uid);
       }
       
       if (__lc != null && __lc.filled)
