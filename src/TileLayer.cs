@@ -2047,11 +2047,11 @@ public partial class TileLayer : MonoBehaviour
     {
       __coords.Sort((p0, p1) =>
       {
-        int __x0 = p0 / _gridWidth;
-        int __x1 = p1 / _gridWidth;
-        if (__x0 == __x1)
+        int __y0 = p0 / _gridWidth;
+        int __y1 = p1 / _gridWidth;
+        if (__y0 == __y1)
           return 0;
-        if (__x0 > __x1)
+        if (__y0 > __y1)
           return 1;
         
         return -1;
