@@ -1273,7 +1273,7 @@ public partial class TileLayer : MonoBehaviour
       for (int i = 0; i < _gridWidth; i++)
       {
         Cell __c = ResolveCell(i, j);
-        Cell __d = _grid[i + j * _gridWidth];
+        Cell __refCell = _grid[i + j * _gridWidth];
         
         if (!__c.filled)
           continue;
@@ -1285,7 +1285,7 @@ public partial class TileLayer : MonoBehaviour
         }
         else if (__c.fillType == FillType.SLOPE_UP)
         {
-          if (__c == __d)
+          if (__c == __refCell)
           {
             FlagCell(i - 1, j + 1, CellFlag.TopLeftCorner);
             FlagCell(i, j, CellFlag.TopRightCorner);
@@ -1298,7 +1298,7 @@ public partial class TileLayer : MonoBehaviour
         }
         else if (__c.fillType == FillType.SLOPE_DOWN)
         {
-          if (__c == __d)
+          if (__c == __refCell)
           {
             FlagCell(i, j, CellFlag.TopLeftCorner);
             FlagCell(i + 1, j + 1, CellFlag.TopRightCorner);
@@ -1318,7 +1318,7 @@ public partial class TileLayer : MonoBehaviour
         }
         else if (__c.fillType == FillType.CEIL_UP)
         {
-          if (__c != __d)
+          if (__c != __refCell)
             continue;
           FlagCell(i + 1, j - 1, CellFlag.BottomRightCorner);
           FlagCell(i, j, CellFlag.BottomLeftCorner);
@@ -1330,7 +1330,7 @@ public partial class TileLayer : MonoBehaviour
         }
         else if (__c.fillType == FillType.CEIL_DOWN)
         {
-          if (__c != __d)
+          if (__c != __refCell)
             continue;
           
           FlagCell(i - 1, j - 1, CellFlag.BottomLeftCorner);
