@@ -8,28 +8,28 @@ public class CullingVolumeManager : MonoBehaviour
 	class CullableRenderer
 	{
 		public Renderer renderer;
-		int _visible;
+		int _visibleCount;
 		
 		public void Reset()
 		{
-			_visible = 0;
+			_visibleCount = 0;
 			renderer.enabled = false;
 		}
 		
 		public void IncreaseCount()
 		{
-			if (_visible == 0) renderer.enabled = true;
-			_visible++;
+			if (_visibleCount == 0) renderer.enabled = true;
+			_visibleCount++;
 		}
 		
 		public void DecreaseCount()
 		{
-			_visible--;
-			if (_visible == 0) renderer.enabled = false;
-			if (_visible < 0)
+			_visibleCount--;
+			if (_visibleCount == 0) renderer.enabled = false;
+			if (_visibleCount < 0)
 			{
 				Debug.LogError("Renderer has negative visible count: " + renderer.transform.name);
-				_visible = 0;
+				_visibleCount = 0;
 			}
 		}
 	}
