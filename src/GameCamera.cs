@@ -209,8 +209,8 @@ public class GameCamera : MonoBehaviour
 				Vector3 axis = Vector3.Cross(Vector3.up, up);
 
 				float direction = Vector3.Dot(axis.normalized, lookAtDirection.normalized);
-				float factor2 = Mathf.InverseLerp(0.0f, MAX_FOV, angle);
-				float angleOffset = factor2*direction*MAX_TILT_ANGLE;
+				float tiltFactor = Mathf.InverseLerp(0.0f, MAX_FOV, angle);
+				float angleOffset = tiltFactor*direction*MAX_TILT_ANGLE;
 
 				Vector3 adjustedUp = Quaternion.AngleAxis(angleOffset, lookAtDirection)*Vector3.up;
 				
