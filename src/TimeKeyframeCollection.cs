@@ -132,10 +132,10 @@ public class KeyFrameCollection<T> where T : BaseTimeKey
     /// <summary>
     /// Sort the key frames in ascending time order
     /// </summary>
-	static System.Comparison<T> ci = delegate(T a, T b) { return a.time.CompareTo(b.time); };
+	static System.Comparison<T> _compareByTime = delegate(T a, T b) { return a.time.CompareTo(b.time); };
     public void Sort()
     {
-        keyFrames.Sort( ci );
+        keyFrames.Sort( _compareByTime );
     }
     
     
