@@ -59,8 +59,8 @@ public class LegAdjuster : MonoBehaviour
         for (int i = 0; i < iterations; i++)
         {
             // Lower leg
-            Vector3 x = lowerLeg.TransformPoint(_targetLowerLegPos);
-            Vector3 vecToTarget = x - lowerLeg.position;
+            Vector3 footTarget = lowerLeg.TransformPoint(_targetLowerLegPos);
+            Vector3 vecToTarget = footTarget - lowerLeg.position;
             Vector3 vecToFoot   = foot.position - lowerLeg.position;
             Vector3 axis = Vector3.Cross(vecToTarget, vecToFoot).normalized;
             float angle = Vector3.Angle(vecToTarget, vecToFoot);
